@@ -1,0 +1,22 @@
+using System.Runtime.Serialization;
+using MFiles.VAF.Configuration;
+using MFiles.VAF.Core;
+using MFilesAPI;
+
+namespace RensaZo.Configuration
+{
+    /// <summary>
+    /// Class for Map-related object/class association configurations.
+    /// </summary>
+    [DataContract]
+    public class MapObjectClassAssociationConfiguration
+    {
+        /// <summary>
+        /// User groups that are allowed to edit the Maps.
+        /// </summary>
+        [DataMember(Order = 1)]
+        [MFUserGroup(AllowEmpty = true)]
+        [JsonConfEditor(Label = "Edit Allowed For")]
+        public MFIdentifier[] AllowEditFor = new MFIdentifier[0];
+    }
+}

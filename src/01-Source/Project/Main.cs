@@ -1,0 +1,201 @@
+using System;
+using System.Collections.Generic;
+using MFilesAPI;
+
+using MFiles.VAF;
+using MFiles.VAF.AppTasks;
+using MFiles.VAF.Common;
+using MFiles.VAF.Configuration;
+using MFiles.VAF.Configuration.AdminConfigurations;
+using MFiles.VAF.Configuration.Domain.Dashboards;
+using MFiles.VAF.Extensions;
+using MFiles.VAF.Extensions.Dashboards;
+using MFiles.VAF.MultiserverMode;
+using MFiles.VAF.Core;
+using RensaZo.Configuration;
+using RensaZo.Extensions;
+using Aspose.Pdf;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using System.Security;
+using PdfSave = Aspose.Pdf.Facades.PdfFileEditor;
+using System.Drawing.Drawing2D;
+
+
+
+namespace RensaZo
+{
+    public partial class VaultApplication
+        : ConfigurableVaultApplicationBase<RensaZoConfigurationV2>
+    {     
+        #region Historial
+        [VaultExtensionMethod("RensaZo.UI.GetObjectHistoryData", RequiredVaultAccess = MFVaultAccess.MFVaultAccessNone)]
+        public string GetObjectHistoryData(EventHandlerEnvironment env)
+        {
+            string ret;
+
+            try
+            {
+                string[] array = env.Input.Split('|');
+                int type = int.Parse(array[0]);
+                int id = int.Parse(array[1]);
+                ObjID objID = new ObjID();
+                objID.Type = type;
+                objID.ID = id;
+                ObjectVersions objectVersions = PermanentVault.ObjectOperations.GetHistory(objID);
+                ret = "{\"data\":[";
+                for (int j = objectVersions.Count; j >= 1; j--)
+                {
+                    ObjectVersion objectVersion = objectVersions[j];
+                    string str_month = "";
+                    if (objectVersion.LastModifiedUtc.Month >=10)
+                    {
+                        str_month = objectVersion.LastModifiedUtc.Month + "";
+                    }
+                    else
+                    {
+                        str_month = "0" + objectVersion.LastModifiedUtc.Month;
+                    }
+                    string str_day = "";
+                    if (objectVersion.LastModifiedUtc.Day >= 10)
+                    {
+                        str_day = objectVersion.LastModifiedUtc.Day + "";
+                    }
+                    else
+                    {
+                        str_day = "0" + objectVersion.LastModifiedUtc.Day;
+                    }
+                    ret += "{\"time\":\"" + objectVersion.LastModifiedUtc.Year + "-" + str_month + "-" + str_day + " " + objectVersion.LastModifiedUtc.ToLongTimeString() + ((j > 1) ? "\"}," : "\"}");
+                }
+                ret += "]}";
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(ex);
+                ret = "";
+            }
+            return ret;
+        }
+
+        [VaultExtensionMethod("RensaZo.UI.GetObjectHistoryVisitCount", RequiredVaultAccess = MFVaultAccess.MFVaultAccessNone)]
+        public string GetObjectHistoryVisitCount(EventHandlerEnvironment env)
+        {
+            dynamic jsonData = new JObject();
+            try
+            {
+                string[] array = env.Input.Split('|');
+                int type = int.Parse(array[0]);
+                int id = int.Parse(array[1]);
+                ObjID objID = new ObjID();
+                objID.Type = type;
+                objID.ID = id;
+                ObjectVersions objectVersions = PermanentVault.ObjectOperations.GetHistory(objID);
+                Dictionary<string, JObject> dictionary = new Dictionary<string, JObject>();
+                ObjectVersion objectVersion = null;
+                ObjectVersionWorkflowState objectVersionWorkflowState = null;
+                PropertyValue propertyValue = null;
+                int index = objectVersions.Count;
+                int num = 0;
+                JObject node = new JObject();
+                ((dynamic)node).count = 0;
+                dictionary["0"] = node;
+
+                dictionary["{00000000-0000-0000-0000-000000000000}"] = node;
+
+                for (; index >= 1; index--)
+                {
+                    objectVersion = objectVersions[index];
+                    objectVersionWorkflowState = PermanentVault.ObjectPropertyOperations.GetWorkflowState(objectVersion.ObjVer, false);
+                    
+                    num = objectVersionWorkflowState.State.Value.GetLookupID();
+
+                    if (!(propertyValue != null) || propertyValue.Value.GetLookupID() != num)
+                    {
+                        PropertyValue property = PermanentVault.ObjectPropertyOperations.GetProperty(objectVersion.ObjVer, 23);
+                        PermanentVault.ValueListItemOperations.GetValueListItemByID(6, property.Value.GetLookupID());
+                        ValueListItem valueListItemByID2 = num > 0 ? PermanentVault.ValueListItemOperations.GetValueListItemByID(8, num) : null;
+                        if (dictionary.ContainsKey(num.ToString() ?? ""))
+                        {
+                            node = (dictionary[num.ToString() ?? ""]);
+                            ((dynamic)node).count = (int)((dynamic)node).count + 1;
+                            ((dynamic)node).user = property.Value.GetLookupID();
+                            ((dynamic)node).version = objectVersion.ObjVer.Version;
+                        }
+                        else
+                        {
+                            node = new JObject();
+                            ((dynamic)node).count = 1;
+                            ((dynamic)node).user = property.Value.GetLookupID();
+                            ((dynamic)node).version = objectVersion.ObjVer.Version;
+                            dictionary[num.ToString() ?? ""] = node;
+                            if (valueListItemByID2 != null)
+                            {
+                                dictionary[valueListItemByID2.ItemGUID] = node;
+                            }
+                        }
+                    }
+                    PropertyValue objectVersionWorkflowState_2 = objectVersionWorkflowState.Workflow;
+                    propertyValue = objectVersionWorkflowState.State;
+                }
+                
+                foreach(var item in dictionary)
+                {
+                    ((dynamic)jsonData)[item.Key] = item.Value;
+                }
+
+                
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(ex);
+            }
+            return JsonConvert.SerializeObject(jsonData);
+        }
+
+        [VaultExtensionMethod("RensaZo.UI.OPOP.SetWorkflowState", RequiredVaultAccess = MFVaultAccess.MFVaultAccessNone)]
+        public string OPOPSetWorkflowState(EventHandlerEnvironment env)
+        {
+            string ret;
+            try
+            {
+                string[] array = env.Input.Split('|');
+                int type = int.Parse(array[0]),
+                    id = int.Parse(array[1]),
+                    version = int.Parse(array[2]),
+                    workflowId = int.Parse(array[3]),
+                    oldState = int.Parse(array[4]),
+                    newState = int.Parse(array[5]);
+                ObjVer objver = new ObjVer();
+                objver.Type = type;
+                objver.ID = id;
+                objver.Version = version;
+
+                if(PermanentVault.ObjectOperations.IsObjectCheckedOut(objver.ObjID, false))
+                {
+                    ret = "error:Cannot change object state. Object is checked out";
+                }
+                else
+                {
+                    ObjectVersion oVersion = PermanentVault.ObjectOperations.CheckOut(objver.ObjID);
+                    ObjectVersionWorkflowState oVState = PermanentVault.ObjectPropertyOperations.GetWorkflowState(objver, true);
+                    
+                    oVState.State.Value.SetValue(MFDataType.MFDatatypeLookup, newState);
+
+                    PermanentVault.ObjectPropertyOperations.SetWorkflowState(oVersion.ObjVer, oVState);
+                    PermanentVault.ObjectOperations.CheckIn(oVersion.ObjVer);
+
+                    ret = oVersion.ObjVer.Version + "";
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(ex);
+                ret = "error:" + ex.Message;
+            }
+            return ret;
+        }
+
+        #endregion
+
+    }
+}

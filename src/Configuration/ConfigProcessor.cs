@@ -1,0 +1,287 @@
+using Newtonsoft.Json;
+using MFilesAPI;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using MFiles.VAF.Common;
+using MFiles.VAF.Configuration;
+using RensaZo.Util;
+using RensaZo.UserInterface.MapOverView;
+
+namespace RensaZo.Configuration
+{
+	static class ConfigProcessor
+	{
+		public const string NV_NSPACE_ADMIN     = "";
+		public const string NV_NSPACE_ADMIN_OLD = "M-Files.Configuration.SavedConfigurations";
+		public const string NV_NSPACE_RENSAZO     = "RensaZo";
+
+		public const string BPMN_COLLABORATION_CONFIG = @".\resource\config-bpmn-collaboration.json";
+		private const string BPMN_COLLABORATION_MAPPING = @".\resource\config-bpmn-collaboration-mapping.json";
+
+		public const string FLOWCHART_CONFIG = @".\resource\config-flowchart.json";
+		private const string FLOWCHART_MAPPING = @".\resource\config-flowchart-mapping.json";
+
+		public const string EPCDIAGRAM_CONFIG = @".\resource\config-epcdiagram.json";
+		private const string EPCDIAGRAM_MAPPING = @".\resource\config-epcdiagram-mapping.json";
+
+		public const string PORTFOLIO_CONFIG = @".\resource\config-portfolio.json";
+		private const string PORTFOLIO_MAPPING = @".\resource\config-portfolio-mapping.json";
+
+		public const string WORKFLOW_CONFIG = @".\resource\config-workflow.json";
+		private const string WORKFLOW_MAPPING = @".\resource\config-workflow-mapping.json";
+
+		private const string SHAPES_BASIC_CONFIG = @".\resource\config-shapes-basic.json";
+
+		//use default config
+		public static void PopulateConfiguration(  Vault vault
+													, SecureConfigurationManager <RensaZoConfigurationV2> confmanager
+													, RensaZoConfigurationV2 pmconfig
+												)
+		{
+			//1. load default settings and store them to background storage
+			//2. if missing create a default configuration and populate it
+
+			//load default config files and store them to background storage
+
+			Object hashbpmnh = MFNamedValueOps.StoreFileToNamedValueStorage(vault, BPMN_COLLABORATION_CONFIG,NV_NSPACE_RENSAZO);
+			Object hashepcdiagram = MFNamedValueOps.StoreFileToNamedValueStorage(vault, EPCDIAGRAM_CONFIG, NV_NSPACE_RENSAZO);
+			Object hashflowchart = MFNamedValueOps.StoreFileToNamedValueStorage(vault, FLOWCHART_CONFIG, NV_NSPACE_RENSAZO);
+			Object hashportfolio = MFNamedValueOps.StoreFileToNamedValueStorage(vault, PORTFOLIO_CONFIG, NV_NSPACE_RENSAZO);
+			Object hashworkflow = MFNamedValueOps.StoreFileToNamedValueStorage(vault, WORKFLOW_CONFIG, NV_NSPACE_RENSAZO);
+			MFNamedValueOps.StoreFileToNamedValueStorage(vault, SHAPES_BASIC_CONFIG, NV_NSPACE_RENSAZO);
+
+			Boolean changed = false;
+
+			if (pmconfig != null)
+			{
+				UpdateConfiguration(pmconfig);
+				changed = true;
+
+				//Delete old named values 
+				var namedValueNames = new Strings();
+				namedValueNames.Add(-1, ApplicationDefinition.Name);
+
+				MFNamedValueOps.RemoveNamedValuesFromStorage(vault, namedValueNames, NV_NSPACE_ADMIN_OLD);
+			}
+			else
+			{
+				//load admin configuration
+				pmconfig = GetConfigurationFromNamedValueStorage(vault, confmanager.Namespace, confmanager.Key);
+
+				//no configuration found
+				if (pmconfig == null)
+				{
+					pmconfig = new RensaZoConfigurationV2();
+					changed = true;
+				}
+				else
+				{
+					changed = UpdateConfiguration(pmconfig);
+				}
+			}
+
+			changed |= MergeMethod(hashbpmnh, pmconfig.BPMNCollaboration, ReadMethodMappingFile(BPMN_COLLABORATION_MAPPING));
+			changed |= MergeMethod(hashepcdiagram, pmconfig.EPCDiagram, ReadMethodMappingFile(EPCDIAGRAM_MAPPING));
+			changed |= MergeMethod(hashflowchart, pmconfig.FLOWChart, ReadMethodMappingFile(FLOWCHART_MAPPING));
+			changed |= MergeMethod(hashportfolio, pmconfig.Portfolio, ReadMethodMappingFile(PORTFOLIO_MAPPING));
+			changed |= MergeMethod(hashworkflow, pmconfig.Workflow, ReadMethodMappingFile(WORKFLOW_MAPPING));
+
+			changed |= ViewManager.CheckRootView(vault,pmconfig);
+
+			if (changed == true)
+			{
+				confmanager.Save(vault, JsonConvert.SerializeObject(pmconfig));
+			}
+		}
+
+		private static Boolean UpdateConfiguration(RensaZoConfigurationV2 pmconfig)
+		{
+			var MFViewContentTabs = pmconfig.UserInterface.MapOverView.MFViewContentTabs;
+			//is there something to convert?
+			if (MFViewContentTabs != null && MFViewContentTabs.Length > 0)
+			{
+				List<HomeView> views = new List<HomeView>(pmconfig.UserInterface.MapOverView.Views);
+
+				for (int i=0;i< MFViewContentTabs.Length;i++)
+				{
+					var row = MFViewContentTabs[i].Copy();
+
+					//all tabs are selected
+					for(int j=0;j<row.Tabs.Length;j++)
+					{
+						row.Tabs[j].ShowOnSelection = true; 
+					}					
+
+					views.Add(row);
+				}
+
+				pmconfig.UserInterface.MapOverView.Views = views.ToArray();
+				pmconfig.UserInterface.MapOverView.MFViewContentTabs = new HomeView[0];
+				
+				return true; //updated configuration
+			}
+
+			//no update
+			return false;
+		}
+
+		private static Boolean MergeMethod(dynamic configJson, MethodConfiguration configapp,MethodConfiguration configfile)
+        {
+			var symbols=MergeSymbols(configJson.Configuration.Symbols, configapp.Mappings.Symbols, configfile.Mappings.Symbols);
+			var edges=MergeSymbols(configJson.Configuration.Edges, configapp.Mappings.Edges, configfile.Mappings.Edges);
+
+			Boolean changed= !symbols.SequenceEqual(configapp.Mappings.Symbols) || !edges.SequenceEqual(configapp.Mappings.Edges);
+			
+			configapp.Mappings.Symbols = symbols;
+			configapp.Mappings.Edges = edges;
+
+			return changed;
+		}
+
+		/// <summary>
+		/// Merge of Symbols or Edges from JSON, application and method-mapped file information.
+		/// </summary>
+		/// <param name="symbols">Symbols or Edges JSON object</param>
+		/// <param name="symMerge">Merge with</param>
+		/// <param name="symNew">New from</param>
+		private static List<Symbol> MergeSymbols(dynamic symbols, List<Symbol> symMerge, List<Symbol> symNew)
+        {
+			List<Symbol> symout = new List<Symbol>();
+
+			if (symbols == null)
+				return symout;
+
+			foreach(var symbol in symbols)
+            {
+				var sym = FindSymbolByName(symNew, symbol.Name);
+				if (sym == null)
+				{
+					//new entry
+					//use default settings
+					sym = new Symbol();
+					sym.Name = symbol.Name;
+				}
+
+				var sym_edit = FindSymbolByName(symMerge, symbol.Name);
+                if (sym_edit != null)
+                {
+					sym.ObjectTypes=MergeObjectTypes(sym.ObjectTypes, sym_edit.ObjectTypes);
+					sym.ClassTypes=MergeClassTypes(sym.ClassTypes, sym_edit.ClassTypes);
+                }
+
+				symout.Add(sym);
+			}
+
+			return symout;
+		}
+
+		private static List<ObjectType> MergeObjectTypes(List<ObjectType> a, List<ObjectType> b)
+		{
+			List<ObjectType> merged = new List<ObjectType>();
+
+			if (a == null && b==null)
+			{
+				return merged;
+			}
+
+			if(a!=null)
+			merged.AddRange(a);
+			
+			if (b != null)
+			{
+				for (int i = 0; i < b.Count; i++)
+				{
+					if (FindObjectType(merged, b[i])==false)
+					{
+						merged.Add(b[i]);
+					}
+				}
+			}
+
+			return merged;
+		}
+
+		private static Boolean FindObjectType(List <ObjectType> idlist,ObjectType id)
+		{
+			for(int i=0;i<idlist.Count;i++)
+				if (idlist[i].Identifier.Equals(id.Identifier))
+					return true;
+
+			return false;
+		}
+
+		private static List<ClassType> MergeClassTypes(List<ClassType> a, List<ClassType> b)
+		{
+			List<ClassType> merged = new List<ClassType>();
+
+			if (a == null && b == null)
+			{
+				return merged;
+			}
+
+			if (a != null)
+				merged.AddRange(a);
+
+			if (b != null)
+			{
+				for (int i = 0; i < b.Count; i++)
+				{
+					if (FindClassType(merged, b[i]) == false)
+					{
+						merged.Add(b[i]);
+					}
+				}
+			}
+
+			return merged;
+		}
+
+		private static Boolean FindClassType(List<ClassType> idlist, ClassType id)
+		{
+			for (int i = 0; i < idlist.Count; i++)
+				if (idlist[i].Identifier.Equals(id.Identifier))
+					return true;
+
+			return false;
+		}
+
+		private static Symbol FindSymbolByName(List<Symbol> symbols,string name)
+		{
+			for(int i=0;i<symbols.Count;i++)
+            {
+				if (symbols[i].Name.Equals(name))
+					return symbols[i];
+            }
+			return null;
+		}
+
+		private static MethodConfiguration ReadMethodMappingFile(string filepath)
+		{
+		   string contents = File.ReadAllText(filepath);
+
+			MethodConfiguration mc = new MethodConfiguration();
+			JsonConvert.PopulateObject(contents, mc);
+			return mc;
+		}
+
+		public static RensaZoConfigurationV2 GetConfigurationFromNamedValueStorage(Vault vault,String nspace,String key)
+		{
+			var bkValue = vault.NamedValueStorageOperations.GetNamedValues(MFNamedValueType.MFAdminConfiguration, nspace);
+
+			//not found
+			if (bkValue == null || bkValue.Count == 0)
+				return null;
+
+			return JsonConvert.DeserializeObject<RensaZoConfigurationV2>(bkValue.get_Value(key).ToString());
+		}
+
+		public static void StoreContentToNamedValueStorage(Vault vault, String nspace, String key, String content)
+		{
+			var namedValue = vault.NamedValueStorageOperations.GetNamedValues(MFNamedValueType.MFAdminConfiguration, nspace);
+			namedValue.set_Value(key, content);
+			vault.NamedValueStorageOperations.SetNamedValues(MFNamedValueType.MFAdminConfiguration, nspace, namedValue);
+		}
+	}
+}

@@ -1,0 +1,22 @@
+using MFiles.VAF.Configuration;
+
+using Newtonsoft.Json.Linq;
+using MFiles.VAF.Extensions;
+using MFilesAPI;
+using MFiles.VAF;
+using Newtonsoft.Json;
+using MFiles.VAF.Common;
+using MFiles.VAF.AppTasks;
+
+namespace RensaZo.Configuration
+{
+    using static RensaZo.RensaZoExtensions;
+
+
+    internal partial class DefaultsProcessor
+    {
+        private partial class DefaultsMFMetaSections
+        {
+        }
+    }
+}

@@ -1,0 +1,82 @@
+using MFiles.VAF;
+using MFiles.VAF.Common;
+using MFiles.VAF.Configuration;
+using MFiles.VAF.Configuration.JsonAdaptor;
+using MFiles.VAF.Extensions;
+using MFiles.VAF.MultiserverMode;
+using MFilesAPI;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
+using RensaZo.Configuration;
+using RensaZo.Objects;
+using System;
+using System.Collections.Generic;
+using System.Web;
+
+namespace RensaZo
+{
+    public partial class VaultApplication : ConfigurableVaultApplicationBase<RensaZoConfigurationV2>
+    {
+	    [VaultExtensionMethod("RensaZo.UI.GetObjectRelationsData", RequiredVaultAccess = MFVaultAccess.MFVaultAccessNone)]
+	    public string GetObjectRelationsData(EventHandlerEnvironment env)
+	    {
+			string settings = "";
+		    try
+		    {
+				string[] p = env.Input.Split('|');
+				int objtype = int.Parse(p[0]);
+				int objid = int.Parse(p[1]);
+				int objversion = int.Parse(p[2]);
+			    MFRelationshipsMode mode = (MFRelationshipsMode)(int.Parse(p[3]));
+				ObjVer ov = new ObjVer { Type=objtype, ID=objid,Version=objversion};
+			    if (objversion==-1)
+			    {
+				    ov=PermanentVault.ObjectOperations.GetLatestObjVer(ov.ObjID, true, true);
+				}
+				ObjectVersions ovs = PermanentVault.ObjectOperations.GetRelationships(ov, mode);
+				Dictionary<int, RensaZo.Util.RelationsDataEentry> classCounts = new Dictionary<int, Util.RelationsDataEentry>();
+				for (int i=1;i <= ovs.Count; i++)
+			    {
+				    ObjectVersion x = (ObjectVersion)ovs[i];
+					if (!x.Deleted)
+					{
+						if (!(classCounts.TryGetValue(x.ObjVer.Type,out RensaZo.Util.RelationsDataEentry e)))
+						{ classCounts[x.ObjVer.Type]=new Util.RelationsDataEentry(PermanentVault.ObjectTypeOperations.GetObjectType(x.ObjVer.Type)); e = classCounts[x.ObjVer.Type]; }
+						e.count++;
+						e.ovap.Add(x);
+					}
+				}
+			    settings = "{";
+			    if (classCounts.Count > 0)
+			    {
+					foreach (KeyValuePair<int, RensaZo.Util.RelationsDataEentry> kv in classCounts)
+					{
+						settings += "\"" + kv.Key.ToString()+ "\":{\"nameSingular\":" + JsonConvert.ToString(kv.Value.type.NameSingular) + ",\"namePlural\":" + JsonConvert.ToString(kv.Value.type.NamePlural) + ",\"count\":"+ kv.Value.count.ToString()+ ",\"members\": [";
+						for (int i=0;i<kv.Value.ovap.Count;i++)
+						{
+							ObjectVersion x = kv.Value.ovap[i];
+							if (i>0)
+							{ settings += ",";}
+							settings += "{";
+							settings += "\"name\":" + JsonConvert.ToString(x.Title);
+							settings += ",\"id\":\"" + x.ObjVer.Type.ToString() + ":" + x.ObjVer.ID + ":" + x.ObjVer.Version+"\""; 
+							ObjVer nv = PermanentVault.ObjectOperations.GetLatestObjVer(new ObjID { Type = x.ObjVer.Type, ID = x.ObjVer.ID}, false,false);
+							settings += ",\"latest\":\"" + nv.Type.ToString() + ":" + nv.ID + ":" + nv.Version + "\"";
+							settings += ",\"class\":\"" + x.Class.ToString() + "\"";
+							settings += "}";
+						}
+						settings += "]},";
+					}
+								settings = settings.Substring(0, settings.Length - 1);
+				}
+				settings += "}";
+		    }
+		    catch (Exception e)
+		    {
+				Logger.Error(e);
+			}
+			return settings;
+		}
+    }
+
+}

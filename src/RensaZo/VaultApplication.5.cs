@@ -1,0 +1,75 @@
+using System;
+using MFilesAPI;
+using Newtonsoft.Json.Linq;
+using Newtonsoft.Json;
+using MFiles.VAF.Common;
+using MFiles.VAF.Configuration;
+using MFiles.VAF.Core;
+using MFiles.VAF.MultiserverMode;
+using MFiles.VAF.Extensions;
+using MFiles.VAF.AppTasks;
+using RensaZo.Util;
+using RensaZo.Configuration;
+using static RensaZo.Util.CustomMethods;
+
+namespace RensaZo
+{
+    public partial class VaultApplication : ConfigurableVaultApplicationBase<RensaZoConfigurationV2>
+    {
+        [VaultExtensionMethod("RensaZo.UI.SOP.SearchContentData", RequiredVaultAccess = MFVaultAccess.MFVaultAccessNone)]
+        public string SOPSearchContentData(EventHandlerEnvironment env)
+        {
+            // The dynamic keyword bypasses compile checking.
+
+            dynamic tempResponseObj = new JObject();
+            try
+            {
+                Vault vault = this.PermanentVault;
+                LoginAccount userLoginAccount = vault.UserOperations.GetLoginAccountOfUser(env.CurrentUserID);
+                UserAccount userAccount = vault.UserOperations.GetUserAccount(env.CurrentUserID);
+
+                dynamic jsonObj = JsonConvert.DeserializeObject<dynamic>(env.Input);
+                SearchConditions searchConditions = new SearchConditions();
+                RensaZo.Util.MFSearchOps.SCJSListToSearchCondition(vault, searchConditions, jsonObj.SearchConditions);
+                RensaZo.Util.MFSearchOps.SCJSListToSearchCondition(vault, searchConditions, jsonObj.FilterProps);
+
+                if ((userAccount.VaultRoles & MFUserAccountVaultRole.MFUserAccountVaultRoleFullControl) == 0 && (userLoginAccount.ServerRoles & MFLoginServerRole.MFLoginServerRoleSystemAdministrator) == 0)
+                {
+                    RensaZo.Util.MFSearchOps.UserVisibilityToQuery(vault, searchConditions, env.CurrentUserID);
+                }
+
+                ObjectSearchResults searchResults = vault.ObjectSearchOperations.SearchForObjectsByConditionsEx(
+                        searchConditions,
+                        MFSearchFlags.MFSearchFlagLookInAllVersions | MFSearchFlags.MFSearchFlagReturnLatestVisibleVersion,
+                        true,
+                        (int)jsonObj.maxResults > 0 ? (int)jsonObj.maxResults : 0,
+                        60
+                        );
+
+                tempResponseObj.Count = searchResults.Count;
+                tempResponseObj.Entries = new JArray();
+
+                for (int ri = 1; ri <= searchResults.Count; ri++)
+                {
+                    ObjectVersion objVer = searchResults[ri];
+
+                    dynamic objResult = new JObject();
+                    objResult.Name = objVer.Title;
+                    objResult.ID = objVer.ObjVer.Type + "/" + objVer.ObjVer.ID + "/" + objVer.ObjVer.Version;
+                    objResult.Class = objVer.Class.ToString() ?? "";
+                    
+                    
+                    tempResponseObj.Entries.Add(objResult);
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(ex);
+            }
+
+            //return json
+            return JsonConvert.SerializeObject(tempResponseObj);
+
+        }
+    }
+}

@@ -1,0 +1,56 @@
+using MFilesAPI;
+using MFiles.VAF;
+using MFiles.VAF.Common;
+using MFiles.VAF.Configuration;
+using MFiles.VAF.Configuration.AdminConfigurations;
+using MFiles.VAF.Extensions;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using RensaZo.Configuration;
+using System;
+using Ext = MFilesAPI.Extensions;
+
+namespace RensaZo
+{
+    /// <summary>
+    /// Represents the vault application.
+    /// </summary>
+    public partial class VaultApplication : ConfigurableVaultApplicationBase<RensaZoConfigurationV2>
+    {
+        [VaultExtensionMethod("RensaZo.UI.GetMFObjectFiledataOfMultiple",RequiredVaultAccess = MFVaultAccess.MFVaultAccessNone)]
+        public string GetMFObjectFiledataOfMultiple(EventHandlerEnvironment env)
+        {
+            var result = new JObject();
+            try
+            {
+                var dynObj = JsonConvert.DeserializeObject<dynamic>(env.Input);
+                for (int i = 0; i < dynObj.Count; i++)
+                {
+                    string key = dynObj[i];
+
+                    var strs = key.Split('/');
+                    int type = int.Parse(strs[0]);
+                    int id = int.Parse(strs[1]);
+                    int version = int.Parse(strs[2]);
+                    int propertyId = int.Parse(strs[3]);
+                    int index = int.Parse(strs[4]);
+                    var objVer = new ObjVer() {Type = type, ID = id, Version = version};
+                    try
+                    {
+                        result[key] = PermanentVault.ObjectFileOperations.DownloadFileAsDataURI(objVer, propertyId,index);
+                    }
+                    catch (Exception)
+                    {
+                        result[key] = "#error#";
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                Logger.Error(e);
+            }
+
+            return JsonConvert.SerializeObject(result);
+        }
+    }
+}
