@@ -13,7 +13,7 @@ namespace RensaZo
 {
     public partial class VaultApplication : ConfigurableVaultApplicationBase<RensaZoConfigurationV2>
     {
-        private static void ValidateMethod(List<ValidationFinding> found, MethodConfiguration config, dynamic method)
+        internal static void ValidateMethod(List<ValidationFinding> found, MethodConfiguration config, dynamic method)
         {
             var methodConfiguration = JsonConvert.DeserializeObject<Dictionary<string, dynamic>>((string)JsonConvert.SerializeObject(method.Configuration.Symbols));
             if (methodConfiguration != null)

@@ -7,7 +7,6 @@ using System.Linq;
 using MFiles.VAF.Common;
 using MFiles.VAF.Configuration;
 using RensaZo.Util;
-using RensaZo.UserInterface.MapOverView;
 
 namespace RensaZo.Configuration
 {
@@ -264,6 +263,20 @@ namespace RensaZo.Configuration
 			MethodConfiguration mc = new MethodConfiguration();
 			JsonConvert.PopulateObject(contents, mc);
 			return mc;
+		}
+
+		/// <summary>
+		/// Checks the symbol and edge mappings of each method against the method definitions.
+		/// </summary>
+		public static List<ValidationFinding> validate(RensaZoConfigurationV2 pmconfig)
+		{
+			List<ValidationFinding> found = new List<ValidationFinding>();
+			VaultApplication.ValidateMethod(found, pmconfig.BPMNCollaboration, NewtJson.ReadJsonFromFile(BPMN_COLLABORATION_CONFIG));
+			VaultApplication.ValidateMethod(found, pmconfig.FLOWChart, NewtJson.ReadJsonFromFile(FLOWCHART_CONFIG));
+			VaultApplication.ValidateMethod(found, pmconfig.EPCDiagram, NewtJson.ReadJsonFromFile(EPCDIAGRAM_CONFIG));
+			VaultApplication.ValidateMethod(found, pmconfig.Portfolio, NewtJson.ReadJsonFromFile(PORTFOLIO_CONFIG));
+			VaultApplication.ValidateMethod(found, pmconfig.Workflow, NewtJson.ReadJsonFromFile(WORKFLOW_CONFIG));
+			return found;
 		}
 
 		public static RensaZoConfigurationV2 GetConfigurationFromNamedValueStorage(Vault vault,String nspace,String key)

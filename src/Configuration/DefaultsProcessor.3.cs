@@ -10,7 +10,6 @@ using MFiles.VAF.AppTasks;
 
 namespace RensaZo.Configuration
 {
-    using static RensaZo.RensaZoExtensions;
 
 
     internal partial class DefaultsProcessor

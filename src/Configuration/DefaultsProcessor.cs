@@ -13,9 +13,9 @@ namespace RensaZo.Configuration
     {
         private static void ProcessDefaultsMetaProp(MFiles.VAF.Configuration.Logging.ILogger logger, Vault vault, DefaultsData defdata, DefaultProp prop, DefaultsPropDef pdef, DefaultsObjectData defobjdata, MetadataPropertySection metasection, MetadataPropertySection metasectionOld, string prefix, string prefixOld, string prefixName, bool enabled)
         {
-            PropertyDefAdmin pda = defobjdata != null && defobjdata.OTADefault != null ? defobjdata.OTADefault.ObjectType.DefaultPropertyDef.GetPropertyDefAdmin(logger, vault) : null;
-            PropertyDefAdmin pda2 = defobjdata != null && defobjdata.OTAPredefined != null ? defobjdata.OTAPredefined.ObjectType.DefaultPropertyDef.GetPropertyDefAdmin(logger, vault) : null;
-            PropertyDefAdmin pda3 = defobjdata != null && defobjdata.OTAPredefinedOld != null ? defobjdata.OTAPredefinedOld.ObjectType.DefaultPropertyDef.GetPropertyDefAdmin(logger, vault) : null;
+            PropertyDefAdmin pda = defobjdata != null && defobjdata.OTADefault != null ? MFPropertyOps.GetPropertyDefAdmin(logger, vault, defobjdata.OTADefault.ObjectType.DefaultPropertyDef) : null;
+            PropertyDefAdmin pda2 = defobjdata != null && defobjdata.OTAPredefined != null ? MFPropertyOps.GetPropertyDefAdmin(logger, vault, defobjdata.OTAPredefined.ObjectType.DefaultPropertyDef) : null;
+            PropertyDefAdmin pda3 = defobjdata != null && defobjdata.OTAPredefinedOld != null ? MFPropertyOps.GetPropertyDefAdmin(logger, vault, defobjdata.OTAPredefinedOld.ObjectType.DefaultPropertyDef) : null;
             if (enabled && prop.Enabled)
             {
                 switch (pdef.Type)

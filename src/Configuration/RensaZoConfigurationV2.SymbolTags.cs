@@ -2,7 +2,6 @@ using MFiles.VAF;
 using MFiles.VAF.Configuration;
 using MFiles.VAF.Configuration.JsonAdaptor;
 using MFiles.VAF.Extensions;
-using MFiles.VAF.Extensions.Configuration;
 using MFilesAPI;
 using System;
 using System.Runtime.Serialization;

@@ -2,7 +2,6 @@ using MFiles.VAF;
 using MFiles.VAF.Configuration;
 using MFiles.VAF.Configuration.JsonAdaptor;
 using MFiles.VAF.Extensions;
-using MFiles.VAF.Extensions.Configuration;
 using MFilesAPI;
 using System;
 using System.Collections.Generic;
@@ -10,7 +9,6 @@ using System.Linq;
 using System.Runtime.Serialization;
 using MFiles.VAF.Configuration.Logging;
 using MFiles.VAF.Configuration.Domain.Dashboards;
-using static RensaZo.Configuration.RensaZoConfiguration;
 using System.ComponentModel;
 
 namespace RensaZo.Configuration
@@ -20,43 +18,43 @@ namespace RensaZo.Configuration
     {
         // BPMN collaboration diagram settings.
         [DataMember(Order = 1)]
-        public BPMNCollaborationMethodConfiguration BPMNCollaboration;
+        public BPMNCollaborationMethodConfiguration BPMNCollaboration = new BPMNCollaborationMethodConfiguration();
 
         // Flow chart diagram settings.
         [DataMember(Order = 2)]
-        public FlowChartMethodConfiguration FLOWChart;
+        public FlowChartMethodConfiguration FLOWChart = new FlowChartMethodConfiguration();
 
         // EPC diagram settings.
         [DataMember(Order = 3)]
-        public EPCDiagramMethodConfiguration EPCDiagram;
+        public EPCDiagramMethodConfiguration EPCDiagram = new EPCDiagramMethodConfiguration();
 
         // Portfolio diagram settings.
         [DataMember(Order = 4)]
-        public PortfolioMethodConfiguration Portfolio;
+        public PortfolioMethodConfiguration Portfolio = new PortfolioMethodConfiguration();
 
         // Workflow diagram settings.
         [DataMember(Order = 5)]
-        public WorkflowMethodConfiguration Workflow;
+        public WorkflowMethodConfiguration Workflow = new WorkflowMethodConfiguration();
 
         // User interface settings.
         [DataMember(Order = 10)]
-        public UIConfiguration UserInterface;
+        public UIConfiguration UserInterface = new UIConfiguration();
 
         // Custom symbol tags.
         [DataMember(Order = 11)]
-        public SymbolTags CustomTags;
+        public SymbolTags CustomTags = new SymbolTags();
 
         // Defaults for new processes.
         [DataMember(Order = 20)]
-        public Defaults ProcessDefaults;
+        public Defaults ProcessDefaults = new Defaults();
 
         // Process metadata settings.
         [DataMember(Order = 21)]
-        public ProcessMetadata ProcessMetadata;
+        public ProcessMetadata ProcessMetadata = new ProcessMetadata();
 
         // Object data collections.
         [DataMember(Order = 30), JsonConfEditor(Label = "Object Data Collections", Hidden = true)]
-        public List<ObjectDataCollection> ObjectDataCollections;
+        public List<ObjectDataCollection> ObjectDataCollections = new List<ObjectDataCollection>();
 
         // Logging configuration, which is used by the library internal tooling.
         [DataMember(Order = 40), JsonConfEditor(Label = "$$LoggingConfiguration_Label", HelpText = "$$LoggingConfiguration_HelpText")]

@@ -2,7 +2,6 @@ using System;
 using MFiles.VAF.Configuration;
 using System.Runtime.Serialization;
 using System.Xml.Serialization;
-using static RensaZo.Configuration.ConfigurationEnums;
 
 namespace RensaZo.Configuration
 {

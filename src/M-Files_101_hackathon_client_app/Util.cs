@@ -56,7 +56,7 @@ namespace RensaZo.Util
         }
         public static DateTime Timestamp2Date(MFilesAPI.Timestamp ts)
         {
-            return new DateTime(ts.Year, ts.Month, ts.Day, ts.Hour, ts.Minute, ts.Second, (int)(ts.Fraction / 1e6));
+            return new DateTime((int)ts.Year, (int)ts.Month, (int)ts.Day, (int)ts.Hour, (int)ts.Minute, (int)ts.Second, (int)(ts.Fraction / 1e6));
         }
 
         public static Int64 Timestamp2Seonds(MFilesAPI.Timestamp ts)

@@ -47,7 +47,7 @@ namespace RensaZo
 				view = new ViewClass();
 				view.Name = PMAP_OBJECTVIEW_NAME;
 				view.Common = true;
-				view.ViewType = MFViewType.MFViewTypeStandard;
+				view.ViewType = MFViewType.MFViewTypeNormal;
 				view = vault.ViewOperations.AddView(view);
 				pmconfig.UserInterface.MapObjectsView = view.ID;
 				return true;

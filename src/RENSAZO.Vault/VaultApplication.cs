@@ -3,15 +3,11 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using MFiles.VAF.Extensions;
-using MFiles.VAF.Extensions.ExtensionAttributes;
 using MFilesAPI;
 using MFiles.VAF;
 using MFiles.VAF.Common;
 using RensaZo.Configuration;
 using Aspose.Pdf;
-using Aspose.Pdf.Facades;
-using Aspose.Pdf.Forms;
-using Aspose.Pdf.LogicalStructure;
 using Aspose.Pdf.Text;
 using Newtonsoft.Json.Linq;
 

@@ -87,20 +87,20 @@ namespace RensaZo
                             Expression.Expression.Type = expressionExts.Expression.Type; // There are a few types of expressions associated with expression levels, get the info here.
                             switch (expressionExts.Expression.Type) // for each group by criteria defined for each view level, switch is used to iterate through all the type cases
                             {
-                                case MFExpressionType.MFExpressionTypeDataTypedValue: // an example of it is "Workflow state is Class&valueListItem!" where groupby a custom property and value
+                                case MFExpressionType.MFExpressionTypeTypedValue: // an example of it is "Workflow state is Class&valueListItem!" where groupby a custom property and value
                                     Expression.Expression.DataTypedValueDatatype = expressionExts.Expression.DataTypedValueDatatype; // property data type
                                     Expression.Expression.DataTypedValueDataFunction = expressionExts.Expression.DataTypedValueDataFunction; // operator (is/is more than etc)
                                     Expression.Expression.DataTypedValueValueList = expressionExts.Expression.DataTypedValueValueList; // properyt ID 
                                     break;
-                                case MFExpressionType.MFExpressionTypeDataPropertyValue: // This expression type is for when we group based onn a connected to a class = class Account
+                                case MFExpressionType.MFExpressionTypePropertyValue: // This expression type is for when we group based onn a connected to a class = class Account
                                     Expression.Expression.DataPropertyValuePropertyDef = expressionExts.Expression.DataPropertyValuePropertyDef; // property is = is the property that matter
                                     Expression.Expression.DataPropertyValueDataFunction = expressionExts.Expression.DataPropertyValueDataFunction; // operator is/ is not /is more than etc
                                     break;
-                                case MFExpressionType.MFExpressionTypeDataStatusValue: // when we group by a property in the MF layout with an SQL query, for example workfow state is Approval State
+                                case MFExpressionType.MFExpressionTypeStatusValue: // when we group by a property in the MF layout with an SQL query, for example workfow state is Approval State
                                     Expression.Expression.DataStatusValueType = expressionExts.Expression.DataStatusValueType; // type of expression
                                     Expression.Expression.DataStatusValueDataFunction = expressionExts.Expression.DataStatusValueDataFunction; // is/is not/is more than etc
                                     break;
-                                case MFExpressionType.MFExpressionTypeDataObjectIDSegment: // when we group on an object ID
+                                case MFExpressionType.MFExpressionTypeObjectIDSegment: // when we group on an object ID
                                     Expression.Expression.DataObjectIDSegmentSegmentSize = expressionExts.Expression.DataObjectIDSegmentSegmentSize;
                                     break;
                                 default:

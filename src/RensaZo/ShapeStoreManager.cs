@@ -4,6 +4,7 @@ using System.Linq;
 using System.IO;
 using MFilesAPI;
 using Newtonsoft.Json;
+using VersionNumber = System.Version;
 
 namespace RensaZo
 {

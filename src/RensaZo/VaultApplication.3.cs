@@ -6,11 +6,9 @@ using MFiles.VAF.AppTasks;
 using MFiles.VAF.Common;
 using MFiles.VAF.Configuration;
 using MFiles.VAF.Configuration.Logging;
-using MFiles.VAF.Configuration.Logging.NLog;
 using MFiles.VAF.Extensions;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using MFiles.VAF.Extensions.MultiServerMode;
 using RensaZo.Util;
 
 namespace RensaZo

@@ -6,7 +6,6 @@ using MFilesAPI;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using RensaZo.Configuration;
-using RensaZo.Tasks;
 using RensaZo.Util;
 using System;
 
@@ -40,7 +39,7 @@ namespace RensaZo
                 {
                     SearchConditions conditions = new SearchConditions();
                     MFViewOps.ViewPathToQuery(vault, env.CurrentUserID, conditions, ids, view, paths);
-                    if ((userAccount.VaultRoles & MFUserVaultRoles.MFUserVaultRoleFullControl) == 0 && (loginAccount.ServerRoles & MFLoginAccountServerRoles.MFLoginAccountServerRoleSystemAdministrator) == 0)
+                    if ((userAccount.VaultRoles & MFUserAccountVaultRole.MFUserAccountVaultRoleFullControl) == 0 && (loginAccount.ServerRoles & MFLoginServerRole.MFLoginServerRoleSystemAdministrator) == 0)
                     {
                         MFSearchOps.UserVisibilityToQuery(vault, conditions, env.CurrentUserID);
                     }

@@ -4,13 +4,10 @@ using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using MFiles.VAF.Common;
 using MFiles.VAF.Configuration;
-using MFiles.VAF.Core;
-using MFiles.VAF.MultiserverMode;
 using MFiles.VAF.Extensions;
 using MFiles.VAF.AppTasks;
 using RensaZo.Util;
 using RensaZo.Configuration;
-using static RensaZo.Util.CustomMethods;
 
 namespace RensaZo
 {

@@ -5,10 +5,7 @@ using MFiles.VAF;
 using Newtonsoft.Json;
 using MFilesAPI;
 using MFiles.VAF.Common;
-using System.Data.SqlClient;
 using MFiles.VAF.Extensions;
-using MFiles.VAF.Extensions.Dialogs;
-using static MFiles.VAF.Common.MFilesConvert;
 
 using Aspose.Pdf;
 using Aspose.Pdf.Text;
@@ -138,6 +135,54 @@ namespace RensaZo
             margins.Top = PDFMargin2Point((string)data.marginTop);
             margins.Bottom = PDFMargin2Point((string)data.marginBottom);
             page.PageInfo.Margin = margins;
+        }
+
+        /// <summary>
+        /// Assign the page size of the requested page format (see MapPDFGenerationConfiguration.PageFormat), A4 by default
+        /// </summary>
+        private void PDFAssignSize(Aspose.Pdf.Page page, dynamic data)
+        {
+            double[] size;
+            if (PageFormats.TryGetValue((string)data.PDFPageFormat ?? "A4", out size))
+            {
+                page.PageInfo.Width = MM2Point(size[0]);
+                page.PageInfo.Height = MM2Point(size[1]);
+            }
+        }
+
+        private static readonly System.Collections.Generic.Dictionary<string, double[]> PageFormats = new System.Collections.Generic.Dictionary<string, double[]>
+        {
+            { "A0", new double[] { 841, 1189 } }, { "A1", new double[] { 594, 841 } }, { "A2", new double[] { 420, 594 } },
+            { "A3", new double[] { 297, 420 } }, { "A4", new double[] { 210, 297 } }, { "A5", new double[] { 148, 210 } },
+            { "LETTER", new double[] { 215.9, 279.4 } }, { "LEGAL", new double[] { 215.9, 355.6 } }, { "LEDGER", new double[] { 279.4, 431.8 } }
+        };
+
+        /// <summary>
+        /// Millimetres to points (1/72 inch)
+        /// </summary>
+        private static double MM2Point(double mm)
+        {
+            return mm * 72 / 25.4;
+        }
+
+        /// <summary>
+        /// A margin in RensaZo units (millimetres, written with a trailing u) to points
+        /// </summary>
+        private static double PDFMargin2Point(string margin)
+        {
+            if (string.IsNullOrEmpty(margin))
+            {
+                return 0;
+            }
+            return MM2Point(double.Parse(margin.TrimEnd('u', 'U', ' '), System.Globalization.CultureInfo.InvariantCulture));
+        }
+    }
+
+    static class StringExtensions
+    {
+        public static byte[] ToBytes(this string text, Encoding encoding)
+        {
+            return encoding.GetBytes(text);
         }
     }
 }

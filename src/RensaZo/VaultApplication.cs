@@ -16,6 +16,11 @@ namespace RensaZo
 {
     public partial class VaultApplication : MFiles.VAF.Extensions.ConfigurableVaultApplicationBase<RensaZoConfigurationV2>
     {
+        private const string DataCollectionQueueId = "RensaZo.DataCollection";
+        private const string DataCollectionTaskType = "DataCollectionUpdate";
+        private static readonly string PMAPSUI_APP_PATH = Path.Combine(AppContext.BaseDirectory, "resource", "PMapsUI.zip");
+        private static readonly string PMAPSUIGRPC_APP_PATH = Path.Combine(AppContext.BaseDirectory, "resource", "PMapsUIGRPC.zip");
+
         /// <summary>
         /// Returns the user ids of the members of a user group, given by its GUID
         /// </summary>

@@ -1,5 +1,4 @@
 using MFiles.VAF.Extensions;
-using MFiles.VAF.Configuration.Logging.NLog;
 using MFiles.VAF.Configuration;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

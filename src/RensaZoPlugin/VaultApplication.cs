@@ -2,7 +2,6 @@ using MFiles.VAF;
 using MFiles.VAF.Configuration;
 using MFiles.VAF.Extensions;
 using MFilesAPI;
-using MFilesAPI.Extensions;
 using Newtonsoft.Json;
 using System;
 using RensaZo.Configuration;
@@ -14,7 +13,7 @@ namespace RensaZo
         : ConfigurableVaultApplicationBase
         <RensaZoConfigurationV2 >
     {
-        [MFCommon.VaultExtensionMethod( "RensaZo.UI.VLOP.ValueListItemsOfMultiple" , RequiredVaultAccess = MFVaultAccess.MFVaultAccessNoAccess )]
+        [MFCommon.VaultExtensionMethod( "RensaZo.UI.VLOP.ValueListItemsOfMultiple" , RequiredVaultAccess = MFVaultAccess.MFVaultAccessNone )]
         public string ValueListItemsOfMultiple( MFCommon.EventHandlerEnvironment env )
         {
             var retobj = new Newtonsoft.Json.Linq.JObject();

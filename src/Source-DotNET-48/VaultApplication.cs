@@ -8,7 +8,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using RensaZo.Configuration;
 using System;
-using Ext = MFilesAPI.Extensions;
 
 namespace RensaZo
 {

@@ -2,7 +2,6 @@ using MFilesAPI;
 using System;
 using Newtonsoft.Json;
 using MFiles.VAF.Configuration;
-using MFiles.VAF.Configuration.JsonEditor;
 
 namespace RensaZo.Configuration
 {

@@ -10,16 +10,11 @@ using MFiles.VAF.Configuration.AdminConfigurations;
 using MFiles.VAF.Configuration.Domain.Dashboards;
 using MFiles.VAF.Extensions;
 using MFiles.VAF.Extensions.Dashboards;
-using MFiles.VAF.MultiserverMode;
-using MFiles.VAF.Core;
 using RensaZo.Configuration;
-using RensaZo.Extensions;
 using Aspose.Pdf;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Security;
-using PdfSave = Aspose.Pdf.Facades.PdfFileEditor;
-using System.Drawing.Drawing2D;
 
 
 

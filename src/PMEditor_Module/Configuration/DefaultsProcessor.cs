@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using MFaaP.MFWSDataModel;
 using MFilesAPI;
 using Json = Newtonsoft.Json;
 using Linq = Newtonsoft.Json.Linq;

@@ -2,13 +2,11 @@ using System;
 using MFiles.VAF;
 using MFiles.VAF.Common;
 using MFiles.VAF.Configuration;
-using MFiles.VAF.Configuration.Domain.Updates;
 using MFilesAPI;
 using MFiles.VAF.Extensions;
 using MFiles.VAF.Configuration.AdminConfigurations;
 using Newtonsoft.Json;
 using Aspose.Pdf;
-using Aspose.Pdf.Facades;
 using Newtonsoft.Json.Linq;
 using RensaZo.Configuration;
 
@@ -29,7 +27,7 @@ namespace RensaZo
 
                 WorkflowAdmin workFlow = vault.WorkflowOperations.GetWorkflowAdmin(wfID);
 
-                StateCollection states = vault.WorkflowOperations.GetWorkflowStates(wfID, null);
+                States states = vault.WorkflowOperations.GetWorkflowStates(wfID, null);
 
                 dynamic stateTransitions = new JObject();
 

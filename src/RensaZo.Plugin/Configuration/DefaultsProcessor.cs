@@ -1,8 +1,6 @@
 using MFilesAPI;
 using MFiles.VAF;
 using MFiles.VAF.Configuration;
-using MFiles.VAF.Logging;
-using MFiles.VAF.Core;
 using MFiles.VAF.Extensions;
 using MFiles.VAF.Configuration.Logging;
 using MFiles.VAF.AppTasks;
@@ -16,7 +14,6 @@ using Newtonsoft.Json.Schema;
 
 using RensaZo.Util;
 using static RensaZo.Util.MFPropertyOps;
-using static RensaZo.Util.Filter;
 
 namespace RensaZo.Configuration
 {
@@ -66,19 +63,18 @@ namespace RensaZo.Configuration
             public bool ClassesChanged;
             public DefaultsMFMetaSections rootSection;
 
-            private object MetacardConfigPrimary;
-            private object MetacardConfigV2;
+            private dynamic MetacardConfigPrimary;
+            private dynamic MetacardConfigV2;
 
-            private object MetacardPropGroupsV2;
-            public object PropertyGroupsV2 { get { return MetacardPropGroupsV2; } }
+            private dynamic MetacardPropGroupsV2;
+            public dynamic PropertyGroupsV2 { get { return MetacardPropGroupsV2; } }
 
-            public object RensazoMetacardPrimary;
-            public object RensazoMetacardV2;
+            public dynamic RensazoMetacardPrimary;
+            public dynamic RensazoMetacardV2;
 
-            public object RensazoSecMetacardPrimary;
-            public object RensazoSecMetacardV2;
+            public dynamic RensazoSecMetacardPrimary;
+            public dynamic RensazoSecMetacardV2;
 
-            private int seclevel;
             public int SectionLevel { get { return seclevel; } }
 
             public Views MFViews;

@@ -7,7 +7,7 @@ namespace RensaZo.Configuration
 	{
 		private partial class DefaultsData
 		{
-			public void EnterLevel(object primary, object v2, bool doRules)
+			public void EnterLevel(object primary = null, object v2 = null, bool doRules = false)
 			{
 				seclevel++;
 				IndexSection.Add(0);

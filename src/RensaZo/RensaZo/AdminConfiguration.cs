@@ -4,7 +4,7 @@ using System.Linq;
 using MFiles.VAF.AppTasks;
 using MFiles.VAF.Common;
 using MFiles.VAF.Configuration;
-using MFiles.VAF.AdminConfigurations;
+using MFiles.VAF.Configuration.AdminConfigurations;
 using RensaZo.Configuration;
 using MFiles.VAF.Configuration.Domain.Dashboards;
 
@@ -77,11 +77,11 @@ namespace RensaZo
         {
             try
             {
-                app.configPMap = newConfig;
+                app.Configuration = newConfig;
                 if (dismissChanges) { return; }
                 var taskQueueId = app.TaskManager.AddTask(
                     app.PermanentVault,
-                    "RensaZo.VaultApplication",
+                    "RensaZo.Configuration",
                     "UpdateConfiguration",
                     new ConfigurationUpdateTaskDirective(oldConfig, newConfig)
                 );

@@ -5,8 +5,6 @@ using MFiles.VAF.Configuration;
 using MFiles.VAF.Configuration.JsonAdaptor;
 
 using MFiles.VAF.Extensions;
-using MFiles.VAF.Extensions.ExternalHooks;
-using MFiles.VAF.MultiserverMode;
 
 using MFilesAPI;
 using MFiles.VAF.AppTasks;
@@ -16,7 +14,6 @@ using MFiles.VAF.AppTasks;
 using System.Xml.Linq;
 using System.Xml.XPath;
 
-using System.ComponentModel.Composition;
 
 using System.Xml.Serialization;
 

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using MFiles.VAF.Configuration.JsonAdaptor;
-using MFiles.VAF.Core;
 using MFiles.VAF.Configuration;
 using Newtonsoft.Json.Linq;
 

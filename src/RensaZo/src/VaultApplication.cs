@@ -6,14 +6,11 @@ using MFiles.VAF.Common;
 using MFilesAPI;
 using MFiles.VAF.Configuration;
 using MFiles.VAF.Extensions;
-using MFiles.VAF.Extensions.Dialogs;
 using Configuration = RensaZo.Configuration;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using MFiles.VAF.MultiserverMode;
 using RensaZo.Util;
 using static RensaZo.Util.MFSearchOps;
-using MFilesAPI.Extensions;
 
 namespace RensaZo
 {
@@ -50,7 +47,7 @@ namespace RensaZo
                     //Add additional search conditions
                     MFSearchOps.SCJSListToSearchCondition(vault, searchConditions, json.FilterProps);
 
-                    if ((!ua.VaultRoles.HasFlag(MFVaultRoles.MFVaultRoleFullControl) && !login.ServerRoles.HasFlag(MFServerRoles.MFServerRoleSystemAdmin)))
+                    if ((!ua.VaultRoles.HasFlag(MFUserAccountVaultRole.MFUserAccountVaultRoleFullControl) && !login.ServerRoles.HasFlag(MFLoginServerRole.MFLoginServerRoleSystemAdministrator)))
                         //Add user conditions
                         MFSearchOps.UserVisibilityToQuery(vault, searchConditions, env.CurrentUserID);
 

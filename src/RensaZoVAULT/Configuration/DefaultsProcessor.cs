@@ -4,7 +4,6 @@ using MFiles.VAF.Configuration;
 
 using Newtonsoft.Json;
 
-using NLog;
 using Newtonsoft.Json.Linq;
 
 namespace RensaZo.Configuration

@@ -14,7 +14,7 @@ using RensaZo.Util;
 
 namespace RensaZo
 {
-    public class VaultApplication
+    public partial class VaultApplication
         :
         MFiles.VAF.Extensions.ConfigurableVaultApplicationBase<RensaZoConfigurationV2>
     {

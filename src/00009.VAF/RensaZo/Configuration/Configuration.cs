@@ -2,7 +2,6 @@ using System.Runtime.Serialization;
 using MFiles.VAF.Configuration;
 using System.ComponentModel;
 using MFiles.VAF.Configuration.AdminConfigurations;
-using MFiles.VAF.Core;
 using MFilesAPI;
 
 namespace RensaZo.Configuration

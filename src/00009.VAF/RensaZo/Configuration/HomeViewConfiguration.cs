@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
 using MFiles.VAF.Configuration;
-using MFiles.VAF.Core;
 using MFilesAPI;
 
 namespace RensaZo.Configuration

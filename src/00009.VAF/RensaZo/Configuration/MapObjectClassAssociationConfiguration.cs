@@ -1,6 +1,5 @@
 using System.Runtime.Serialization;
 using MFiles.VAF.Configuration;
-using MFiles.VAF.Core;
 using MFilesAPI;
 
 namespace RensaZo.Configuration

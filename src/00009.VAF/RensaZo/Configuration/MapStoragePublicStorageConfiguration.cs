@@ -1,7 +1,6 @@
 using System.Runtime.Serialization;
 using MFiles.VAF.Configuration;
 using MFilesAPI;
-using MFiles.VAF.Core;
 using MFiles.VAF.AppTasks;
 using MFiles.VAF;
 

@@ -2,7 +2,6 @@ using System.Linq;
 using System.Runtime.Serialization;
 using MFiles.VAF.Configuration;
 using MFilesAPI;
-using MFiles.VAF.Core;
 
 namespace RensaZo.Configuration
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.Serialization;
 using MFiles.VAF.Configuration;
-using MFiles.VAF.Core;
 using MFilesAPI;
 using System.ComponentModel;
 using MFiles.VAF.Extensions;

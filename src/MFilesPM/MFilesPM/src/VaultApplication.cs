@@ -14,7 +14,6 @@ using System.Runtime.Serialization.Json;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-using Helpers;
 
 namespace RensaZo
 {

@@ -81,7 +81,7 @@ namespace RensaZo.Util
 
         // Adds property to a class. If it is already present, it does nothing.
         // idx -1 == last
-        public static bool AssociateClassProperty(Vault vault, ObjectClassAdmin oca, PropertyDefAdmin pda, bool required, int idx = -1)
+        public static bool AssociateClassProperty(Vault vault, ObjectClassAdmin oca, PropertyDefAdmin pda, bool required = false, int idx = -1)
         {
             bool present = false;
             for (int np = 1; np <= oca.AssociatedPropertyDefs.Count; np++)

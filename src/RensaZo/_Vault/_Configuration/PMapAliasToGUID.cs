@@ -15,7 +15,7 @@ namespace RensaZo.Configuration
         public static dynamic ReadFromNamedValues(MFilesAPI.Vault vault)
         {
             //Get NV
-            MFilesAPI.NamedValues nv = vault.NamedValueStorageOperations.GetNamedValues(MFilesAPI.MFNamedValueType.MFConfigurationValueType, NAMESPACE);
+            MFilesAPI.NamedValues nv = vault.NamedValueStorageOperations.GetNamedValues(MFilesAPI.MFNamedValueType.MFConfigurationValue, NAMESPACE);
 
 
             //Read NV back in to the data structures
@@ -63,7 +63,7 @@ namespace RensaZo.Configuration
         public static void StoreToNamedValues(MFilesAPI.Vault vault, dynamic entries)
         {
             //Get NV
-            MFilesAPI.NamedValues nv = vault.NamedValueStorageOperations.GetNamedValues(MFilesAPI.MFNamedValueType.MFConfigurationValueType, NAMESPACE);
+            MFilesAPI.NamedValues nv = vault.NamedValueStorageOperations.GetNamedValues(MFilesAPI.MFNamedValueType.MFConfigurationValue, NAMESPACE);
             
             //Store back to NV
             nv["ValueList"] = JsonConvert.SerializeObject(entries.ValueList, Newtonsoft.Json.Formatting.Indented);
@@ -73,7 +73,7 @@ namespace RensaZo.Configuration
             nv["ObjectClass"] = JsonConvert.SerializeObject(entries.ObjectClass, Newtonsoft.Json.Formatting.Indented);
             nv["View"] = JsonConvert.SerializeObject(entries.View, Newtonsoft.Json.Formatting.Indented);
             
-            vault.NamedValueStorageOperations.SetNamedValues(MFilesAPI.MFNamedValueType.MFConfigurationValueType, NAMESPACE, nv);
+            vault.NamedValueStorageOperations.SetNamedValues(MFilesAPI.MFNamedValueType.MFConfigurationValue, NAMESPACE, nv);
 
         }
 

@@ -1,5 +1,4 @@
 using MFilesAPI;
-using MFiles.VAF.Core;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

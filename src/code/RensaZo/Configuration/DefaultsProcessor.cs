@@ -8,10 +8,6 @@ namespace RensaZo.Configuration
     using MFiles.VAF.Configuration;
     using MFiles.VAF.Configuration.Logging;
     using MFiles.VAF.Extensions;
-    using MFiles.VAF.Extensions.InitializationData;
-    using Core = MFiles.VAF.Core;
-    using MFiles.VAF.Core;
-    using MFiles.VAF.Configuration.JsonAdapter;
     using Newtonsoft.Json;
     using MFiles.VAF.Configuration.AdminConfigurations;
     using RensaZo.Util;

@@ -1,6 +1,5 @@
 using VAFConfiguration = MFiles.VAF.Configuration;
 using MFilesAPI;
-using RensaZo.DataModels;
 using System;
 
 namespace RensaZo.Util {
