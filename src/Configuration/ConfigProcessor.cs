@@ -16,22 +16,22 @@ namespace RensaZo.Configuration
 		public const string NV_NSPACE_ADMIN_OLD = "M-Files.Configuration.SavedConfigurations";
 		public const string NV_NSPACE_RENSAZO     = "RensaZo";
 
-		public const string BPMN_COLLABORATION_CONFIG = @".\resource\config-bpmn-collaboration.json";
-		private const string BPMN_COLLABORATION_MAPPING = @".\resource\config-bpmn-collaboration-mapping.json";
+		public static readonly string BPMN_COLLABORATION_CONFIG = Path.Combine(AppContext.BaseDirectory, "resource", "config-bpmn-collaboration.json");
+		private static readonly string BPMN_COLLABORATION_MAPPING = Path.Combine(AppContext.BaseDirectory, "resource", "config-bpmn-collaboration-mapping.json");
 
-		public const string FLOWCHART_CONFIG = @".\resource\config-flowchart.json";
-		private const string FLOWCHART_MAPPING = @".\resource\config-flowchart-mapping.json";
+		public static readonly string FLOWCHART_CONFIG = Path.Combine(AppContext.BaseDirectory, "resource", "config-flowchart.json");
+		private static readonly string FLOWCHART_MAPPING = Path.Combine(AppContext.BaseDirectory, "resource", "config-flowchart-mapping.json");
 
-		public const string EPCDIAGRAM_CONFIG = @".\resource\config-epcdiagram.json";
-		private const string EPCDIAGRAM_MAPPING = @".\resource\config-epcdiagram-mapping.json";
+		public static readonly string EPCDIAGRAM_CONFIG = Path.Combine(AppContext.BaseDirectory, "resource", "config-epcdiagram.json");
+		private static readonly string EPCDIAGRAM_MAPPING = Path.Combine(AppContext.BaseDirectory, "resource", "config-epcdiagram-mapping.json");
 
-		public const string PORTFOLIO_CONFIG = @".\resource\config-portfolio.json";
-		private const string PORTFOLIO_MAPPING = @".\resource\config-portfolio-mapping.json";
+		public static readonly string PORTFOLIO_CONFIG = Path.Combine(AppContext.BaseDirectory, "resource", "config-portfolio.json");
+		private static readonly string PORTFOLIO_MAPPING = Path.Combine(AppContext.BaseDirectory, "resource", "config-portfolio-mapping.json");
 
-		public const string WORKFLOW_CONFIG = @".\resource\config-workflow.json";
-		private const string WORKFLOW_MAPPING = @".\resource\config-workflow-mapping.json";
+		public static readonly string WORKFLOW_CONFIG = Path.Combine(AppContext.BaseDirectory, "resource", "config-workflow.json");
+		private static readonly string WORKFLOW_MAPPING = Path.Combine(AppContext.BaseDirectory, "resource", "config-workflow-mapping.json");
 
-		private const string SHAPES_BASIC_CONFIG = @".\resource\config-shapes-basic.json";
+		private static readonly string SHAPES_BASIC_CONFIG = Path.Combine(AppContext.BaseDirectory, "resource", "config-shapes-basic.json");
 
 		//use default config
 		public static void PopulateConfiguration(  Vault vault
@@ -128,8 +128,8 @@ namespace RensaZo.Configuration
 
 		private static Boolean MergeMethod(dynamic configJson, MethodConfiguration configapp,MethodConfiguration configfile)
         {
-			var symbols=MergeSymbols(configJson.Configuration.Symbols, configapp.Mappings.Symbols, configfile.Mappings.Symbols);
-			var edges=MergeSymbols(configJson.Configuration.Edges, configapp.Mappings.Edges, configfile.Mappings.Edges);
+			List<Symbol> symbols=MergeSymbols(configJson.Configuration.Symbols, configapp.Mappings.Symbols, configfile.Mappings.Symbols);
+			List<Symbol> edges=MergeSymbols(configJson.Configuration.Edges, configapp.Mappings.Edges, configfile.Mappings.Edges);
 
 			Boolean changed= !symbols.SequenceEqual(configapp.Mappings.Symbols) || !edges.SequenceEqual(configapp.Mappings.Edges);
 			

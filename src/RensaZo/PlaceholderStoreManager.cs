@@ -22,7 +22,7 @@ namespace RensaZo
 
     static class PlaceholderStoreManager
     {
-        const string PLACEHOLDER_PREFILL = ".\\resource\\placeholderstore.json";
+        static readonly string PLACEHOLDER_PREFILL = Path.Combine(System.AppContext.BaseDirectory, "resource", "placeholderstore.json");
         const string PLACEHOLDER_NSPACE = "RensaZo-PlaceholderStore";
 
         public static void Initialize(Vault vault)

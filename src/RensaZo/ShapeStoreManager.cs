@@ -34,15 +34,15 @@ namespace RensaZo
 
     static class ShapeStoreManager
     {
-        const string BPMNCOLLABORATION_PREFILL = ".\\resource\\shapestore-bpmncollaboration.json";
+        static readonly string BPMNCOLLABORATION_PREFILL = Path.Combine(AppContext.BaseDirectory, "resource", "shapestore-bpmncollaboration.json");
         const string BPMNCOLLABORATION_NSPACE = "RensaZo-ShapeStore-BPMNCollaboration";
-        const string EPCDIAGRAM_PREFILL = ".\\resource\\shapestore-epcdiagram.json";
+        static readonly string EPCDIAGRAM_PREFILL = Path.Combine(AppContext.BaseDirectory, "resource", "shapestore-epcdiagram.json");
         const string EPCDIAGRAM_NSPACE = "RensaZo-ShapeStore-EPCDiagram";
-        const string FLOWCHART_PREFILL = ".\\resource\\shapestore-flowchart.json";
+        static readonly string FLOWCHART_PREFILL = Path.Combine(AppContext.BaseDirectory, "resource", "shapestore-flowchart.json");
         const string FLOWCHART_NSPACE = "RensaZo-ShapeStore-FLOWChart";
-        const string PORTFOLIO_PREFILL = ".\\resource\\shapestore-portfolio.json";
+        static readonly string PORTFOLIO_PREFILL = Path.Combine(AppContext.BaseDirectory, "resource", "shapestore-portfolio.json");
         const string PORTFOLIO_NSPACE = "RensaZo-ShapeStore-Portfolio";
-        const string FREESHAPES_PREFILL = ".\\resource\\shapestore-independent.json";
+        static readonly string FREESHAPES_PREFILL = Path.Combine(AppContext.BaseDirectory, "resource", "shapestore-independent.json");
         const string FREESHAPES_NSPACE = "RensaZo-ShapeStore-FreeShapes";
 
         public static void Initialize(Vault vault)

@@ -5,6 +5,7 @@ using MFiles.VAF;
 using MFiles.VAF.AppTasks;
 using MFiles.VAF.Common;
 using MFiles.VAF.Configuration;
+using MFiles.VAF.Configuration.AdminConfigurations;
 using MFiles.VAF.Extensions.Dashboards;
 using MFilesAPI;
 using Newtonsoft.Json;
@@ -250,6 +251,11 @@ namespace RensaZo
         protected override SecureConfigurationManager<RensaZoConfigurationV2> GetConfigurationManager()
         {
             return new RensaZo.Configuration.ConfigurationManager<RensaZoConfigurationV2>();
+        }
+
+        protected override void InitializeAdminConfigurations(IAdminConfigurations adminConfigurations)
+        {
+            new AdminConfiguration(this, "RensaZo", adminConfigurations);
         }
 
         /// <summary>

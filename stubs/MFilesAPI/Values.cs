@@ -140,7 +140,8 @@ namespace MFilesAPI
 
     public class Expression
     {
-        public MFExpressionType Type { get; set; }
+        // read last from JSON, after the data members whose setters also set it
+        [JsonProperty(Order = 1000)] public MFExpressionType Type { get; set; }
         private int propertyDef, valueList, segmentSize;
         private MFStatusType statusType;
         private MFFileValueType fileValueType;

@@ -32,7 +32,7 @@ namespace RensaZo
 
             var panelLogo = new DashboardPanel();
 
-            var imageDataUri = DashboardHelper.ImageFileToDataUri(".\\resource\\dashbd_vpn.png");
+            var imageDataUri = DashboardHelper.ImageFileToDataUri(System.IO.Path.Combine(AppContext.BaseDirectory, "resource", "dashbd_vpn.png"));
 
             panelLogo.InnerContent = new DashboardContentCollection
             {
