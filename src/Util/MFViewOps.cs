@@ -306,8 +306,9 @@ namespace RensaZo.Util
             query.Add(1, nCond);
         }
 
-        private static void _TypedValueToQuery(Vault vault, SearchConditions query, ExpressionEx level, MFDataType datatype, int valuelist, MFDataFunction fcall, object value)
+        private static void _TypedValueToQuery(Vault vault, SearchConditions query, ExpressionEx level, MFDataType datatype, int valuelist, MFDataFunction fcall, dynamic value)
         {
+            if (!(value is Newtonsoft.Json.Linq.JToken)) value = new Newtonsoft.Json.Linq.JValue(value);
             SearchCondition nCond = new SearchConditionClass();
             nCond.ConditionType = MFConditionType.MFConditionTypeEqual;
             nCond.Expression = level.Expression;
@@ -318,6 +319,7 @@ namespace RensaZo.Util
                 if (((string)value) == "empty")
                 {
                     nCond.TypedValue.SetValue(datatype, null);
+                    query.Add(1, nCond);
                 }
                 else
                 {
@@ -503,8 +505,9 @@ namespace RensaZo.Util
             }
         }
 
-        private static void _StatusValueToQuery(Vault vault, SearchConditions query, ExpressionEx level, MFStatusType statustype, object value)
+        private static void _StatusValueToQuery(Vault vault, SearchConditions query, ExpressionEx level, MFStatusType statustype, dynamic value)
         {
+            if (!(value is Newtonsoft.Json.Linq.JToken)) value = new Newtonsoft.Json.Linq.JValue(value);
             SearchCondition nCond = new SearchConditionClass();
             nCond.ConditionType = MFConditionType.MFConditionTypeEqual;
             nCond.Expression = level.Expression;
@@ -586,6 +589,7 @@ namespace RensaZo.Util
                     else
                     {
                         nCond.TypedValue.SetValue(MFDataType.MFDatatypeLookup, (int)value);
+                        query.Add(1, nCond);
                     }
 				}
 				break;
