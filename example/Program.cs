@@ -18,7 +18,7 @@ if (args.Length == 0)
 var vault = Vault.Load(args[0]);
 string save = null;
 int user = vault.CurrentLoggedInUserID;
-DateTime now = DateTime.Now;
+DateTime? at = null;
 var app = new RensaZo.VaultApplication();
 app.Start(vault);
 
@@ -30,14 +30,14 @@ for (int i = 1; i < args.Length; i++)
     {
         case "--save": save = args[++i]; break;
         case "--user": user = int.Parse(args[++i]); break;
-        case "--at": now = DateTime.Parse(args[++i]); break;
+        case "--at": at = DateTime.Parse(args[++i]); break;
         case "call":
             string method = args[++i];
             Console.WriteLine(app.CallVaultExtensionMethod(method, Read(args[++i]), user));
             break;
         case "tasks":
             int waiting = app.TaskManager.Tasks.Count(t => t.State == MFTaskState.MFTaskStateWaiting);
-            Console.WriteLine($"ran {app.RunDueTasks(now)} of {waiting} waiting tasks");
+            Console.WriteLine($"ran {app.RunDueTasks(at ?? DateTime.Now)} of {waiting} waiting tasks");
             foreach (var t in app.TaskManager.Tasks)
                 Console.WriteLine($"  task {t.TaskId} {t.QueueId}/{t.TaskType} at {t.ActivationTime:yyyy-MM-dd HH:mm:ss}: {t.State}");
             break;
