@@ -107,6 +107,11 @@ namespace Aspose.Pdf
 
         public void Save(Stream stream)
         {
+            if (Pages.Count == 0)
+            {
+                WriteEmpty(stream);
+                return;
+            }
             using (var managed = new SKManagedWStream(stream))
             using (var pdf = SKDocument.CreatePdf(managed))
             {
@@ -122,6 +127,24 @@ namespace Aspose.Pdf
                 }
                 pdf.Close();
             }
+        }
+
+        // Skia writes nothing for a document without pages: a catalog with an empty page tree.
+        private static void WriteEmpty(Stream stream)
+        {
+            var body = new System.Text.StringBuilder("%PDF-1.4\n");
+            var offsets = new List<int>();
+            foreach (var obj in new[] { "<</Type /Catalog /Pages 2 0 R>>", "<</Type /Pages /Kids [] /Count 0>>" })
+            {
+                offsets.Add(body.Length);
+                body.Append($"{offsets.Count} 0 obj\n{obj}\nendobj\n");
+            }
+            int xref = body.Length;
+            body.Append("xref\n0 3\n0000000000 65535 f \n");
+            foreach (int offset in offsets) body.Append($"{offset:D10} 00000 n \n");
+            body.Append($"trailer\n<</Size 3 /Root 1 0 R>>\nstartxref\n{xref}\n%%EOF\n");
+            var bytes = System.Text.Encoding.ASCII.GetBytes(body.ToString());
+            stream.Write(bytes, 0, bytes.Length);
         }
     }
 }
