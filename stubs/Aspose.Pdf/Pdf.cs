@@ -93,7 +93,7 @@ namespace Aspose.Pdf
 
     public class PageCollection : List<Page>
     {
-        public new Page Add()
+        public Page Add()
         {
             var page = new Page();
             base.Add(page);
