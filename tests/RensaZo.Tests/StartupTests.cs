@@ -39,6 +39,26 @@ namespace RensaZo.Tests
         }
 
         [Fact]
+        public void UserInterfacePackagesAreInstalledWhenPresent()
+        {
+            var vault = Host.SampleVault();
+            Host.Start(vault);
+            Assert.Empty(vault.InstalledApplications);
+
+            string package = Path.Combine(System.AppContext.BaseDirectory, "resource", "PMapsUI.zip");
+            File.WriteAllText(package, "package");
+            try
+            {
+                Host.Start(vault);
+                Assert.Equal(new[] { "PMapsUI.zip" }, vault.InstalledApplications);
+            }
+            finally
+            {
+                File.Delete(package);
+            }
+        }
+
+        [Fact]
         public void SecondStartChangesNothing()
         {
             var vault = Host.SampleVault();
