@@ -83,7 +83,7 @@ namespace MFilesAPI
             var type = ObjectTypes.FirstOrDefault(o => o.ObjectType.ID == valueList);
             if (type != null && type.ObjectType.RealObjectType)
                 return LatestVersions().Where(v => v.ObjVer.Type == valueList).Select(v => new ValueListItem { ID = v.ObjVer.ID, Name = v.Title, ItemGUID = v.ObjectGUID, Deleted = v.Deleted }).ToList();
-            return ValueListItems.Where(i => i.ValueListID == valueList).Select(i => { i.ValueListID = valueList; return i; }).ToList();
+            return ValueListItems.Where(i => i.ValueListID == valueList).ToList();
         }
 
         internal string DisplayValue(int valueList, int item) => Items(valueList).FirstOrDefault(i => i.ID == item)?.Name ?? "";
