@@ -120,7 +120,12 @@ namespace MFiles.VAF.Configuration
             Key = key;
         }
 
-        public void Save(Vault vault, string json) => Storage.Write(vault, Namespace, Key, json);
+        // refuses text that is not a configuration before anything is written
+        public void Save(Vault vault, string json)
+        {
+            JsonConvert.DeserializeObject<TConfig>(json);
+            Storage.Write(vault, Namespace, Key, json);
+        }
 
         // the stored configuration, or null when none is stored
         public TConfig Load(Vault vault)
