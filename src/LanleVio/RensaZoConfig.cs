@@ -47,7 +47,9 @@ namespace RensaZo.Configuration
 				SVGInteractive = SVGInteractive,
 				Lazy = Lazy,
 				ShowOnSelection = ShowOnSelection,
-				Static = Static
+				Static = Static,
+				CloseAfterViewNavigation = CloseAfterViewNavigation,
+				VisibleFor = VisibleFor
 			};
 		}
 	}

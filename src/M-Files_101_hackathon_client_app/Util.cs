@@ -17,6 +17,7 @@ namespace RensaZo.Util
             switch (tval.DataType)
             {
                 case MFDataType.MFDatatypeLookup:
+                case MFDataType.MFDatatypeMultiSelectLookup:
                     jsonResult.Value = new JObject();
                     jsonResult.Value.ItemID = tval.GetLookupID();
                     break;
@@ -24,7 +25,6 @@ namespace RensaZo.Util
                     jsonResult.Value = (bool)tval.Value;
                     break;
                 case MFDataType.MFDatatypeInteger:
-                case MFDataType.MFDatatypeMultiSelectLookup:
                     jsonResult.Value = (int)tval.Value;
                     break;
                 

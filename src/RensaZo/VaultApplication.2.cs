@@ -29,9 +29,9 @@ namespace RensaZo
 				ObjVer ov = new ObjVer { Type=objtype, ID=objid,Version=objversion};
 			    if (objversion==-1)
 			    {
-				    ov=PermanentVault.ObjectOperations.GetLatestObjVer(ov.ObjID, true, true);
+				    ov=env.Vault.ObjectOperations.GetLatestObjVer(ov.ObjID, true, true);
 				}
-				ObjectVersions ovs = PermanentVault.ObjectOperations.GetRelationships(ov, mode);
+				ObjectVersions ovs = env.Vault.ObjectOperations.GetRelationships(ov, mode);
 				Dictionary<int, RensaZo.Util.RelationsDataEentry> classCounts = new Dictionary<int, Util.RelationsDataEentry>();
 				for (int i=1;i <= ovs.Count; i++)
 			    {
@@ -39,7 +39,7 @@ namespace RensaZo
 					if (!x.Deleted)
 					{
 						if (!(classCounts.TryGetValue(x.ObjVer.Type,out RensaZo.Util.RelationsDataEentry e)))
-						{ classCounts[x.ObjVer.Type]=new Util.RelationsDataEentry(PermanentVault.ObjectTypeOperations.GetObjectType(x.ObjVer.Type)); e = classCounts[x.ObjVer.Type]; }
+						{ classCounts[x.ObjVer.Type]=new Util.RelationsDataEentry(env.Vault.ObjectTypeOperations.GetObjectType(x.ObjVer.Type)); e = classCounts[x.ObjVer.Type]; }
 						e.count++;
 						e.ovap.Add(x);
 					}
@@ -58,7 +58,7 @@ namespace RensaZo
 							settings += "{";
 							settings += "\"name\":" + JsonConvert.ToString(x.Title);
 							settings += ",\"id\":\"" + x.ObjVer.Type.ToString() + ":" + x.ObjVer.ID + ":" + x.ObjVer.Version+"\""; 
-							ObjVer nv = PermanentVault.ObjectOperations.GetLatestObjVer(new ObjID { Type = x.ObjVer.Type, ID = x.ObjVer.ID}, false,false);
+							ObjVer nv = env.Vault.ObjectOperations.GetLatestObjVer(new ObjID { Type = x.ObjVer.Type, ID = x.ObjVer.ID}, false,false);
 							settings += ",\"latest\":\"" + nv.Type.ToString() + ":" + nv.ID + ":" + nv.Version + "\"";
 							settings += ",\"class\":\"" + x.Class.ToString() + "\"";
 							settings += "}";

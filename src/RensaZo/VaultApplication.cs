@@ -74,6 +74,15 @@ namespace RensaZo
             Logger.Info($"RensaZo: WFDataCollection Update {job.Directive.wfcollection.Workflow} ...");
             DateTime start = DateTime.Now;
 
+            //Schedule the next run once this one has finished
+            job.Completed += (sender, args) =>
+            {
+                if (job.IsTaskCancellationRequested || job.IsJobAbortRequested)
+                    return;
+
+                StartDataCollectionTask(job.Directive, job.Directive.wfcollection.Schedule, true);
+            };
+
             try
             {
                 Vault vault = this.PermanentVault;
@@ -97,19 +106,11 @@ namespace RensaZo
                     double size = Math.Round(data.Length / 1024d / 1024d, 4);
                     MFNamedValueOps.WriteNamedValuesToStorage(vault, storageName, "DataSize", size.ToString() + "mb");
                 }
-
-                //Schedule the next run once this one has finished
-                job.Completed += (sender, args) =>
-                {
-                    if (job.IsTaskCancellationRequested || job.IsJobAbortRequested)
-                        return;
-
-                    StartDataCollectionTask(job.Directive, job.Directive.wfcollection.Schedule, true);
-                };
             }
             catch (Exception ex)
             {
                 SysUtils.ReportErrorToEventLog(ex);
+                job.TaskInfo.State = MFTaskState.MFTaskStateFailed;
             }
 
             job.Commit((transVault) => { });
@@ -198,7 +199,7 @@ namespace RensaZo
                     now = now.AddDays(dayShift);
                     next = new DateTime(now.Year, now.Month, now.Day, schedule.Time.Hours, schedule.Time.Minutes, schedule.Time.Seconds);
                     if (restart)
-                        next = next.AddDays(7);
+                        next = next.AddDays(7 * schedule.Interval);
                     break;
 
                 case 4: //Monthly
@@ -401,6 +402,7 @@ namespace RensaZo
             catch (Exception ex)
             {
                 Logger.Error(ex);
+                result = "error:" + ex.Message;
             }
 
             return result;

@@ -19,7 +19,7 @@ namespace RensaZo
 			try
 			{
 
-				var v = this.PermanentVault;
+				var v = env.Vault;
 
 
 				dynamic objs = JsonConvert.DeserializeObject<dynamic>(env.Input);

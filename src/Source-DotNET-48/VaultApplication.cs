@@ -36,7 +36,7 @@ namespace RensaZo
                     var objVer = new ObjVer() {Type = type, ID = id, Version = version};
                     try
                     {
-                        result[key] = PermanentVault.ObjectFileOperations.DownloadFileAsDataURI(objVer, propertyId,index);
+                        result[key] = env.Vault.ObjectFileOperations.DownloadFileAsDataURI(objVer, propertyId,index);
                     }
                     catch (Exception)
                     {

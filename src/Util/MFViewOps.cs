@@ -597,8 +597,6 @@ namespace RensaZo.Util
             case MFStatusType.MFStatusTypeCheckedOutTo:
             case MFStatusType.MFStatusTypeObjectID:
             case MFStatusType.MFStatusTypeObjectVersionID:
-            case MFStatusType.MFStatusTypeExtension:
-            case MFStatusType.MFStatusTypeOriginalVaultGUID:
             case MFStatusType.MFStatusTypeOriginalObjectType:
                 if (((string)value) == "empty")
                 {
@@ -624,6 +622,8 @@ namespace RensaZo.Util
                 break;
             case MFStatusType.MFStatusTypeExtID:
             case MFStatusType.MFStatusTypeObjectGUID:
+            case MFStatusType.MFStatusTypeExtension:
+            case MFStatusType.MFStatusTypeOriginalVaultGUID:
                 if (((string)value) == "empty")
                 {
                     nCond.TypedValue.SetValue(MFDataType.MFDatatypeText, null);

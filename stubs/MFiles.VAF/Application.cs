@@ -31,7 +31,7 @@ namespace MFiles.VAF
             var method = GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                 .FirstOrDefault(m => m.GetCustomAttribute<VaultExtensionMethodAttribute>()?.MethodName == name)
                 ?? throw new ArgumentException("No vault extension method " + name);
-            var env = new EventHandlerEnvironment { Input = input, CurrentUserID = userId, Vault = PermanentVault };
+            var env = new EventHandlerEnvironment { Input = input, CurrentUserID = userId, Vault = PermanentVault.ForUser(userId) };
             return (string)method.Invoke(this, new object[] { env });
         }
 

@@ -235,7 +235,7 @@ namespace MFilesAPI
         public ObjVer GetLatestObjVer(ObjID id, bool allowCheckedOut, bool updateFromServer) => Vault.Copy(v.Latest(id.Type, id.ID).ObjVer);
         public ObjID GetObjIDByGUID(string guid)
         {
-            var ov = v.ObjectVersions.FirstOrDefault(o => string.Equals(o.ObjectGUID, guid, StringComparison.OrdinalIgnoreCase)) ?? throw new ArgumentException("Object not found: " + guid);
+            var ov = v.ObjectVersions.Where(v.Sees).FirstOrDefault(o => string.Equals(o.ObjectGUID, guid, StringComparison.OrdinalIgnoreCase)) ?? throw new ArgumentException("Object not found: " + guid);
             return ov.ObjVer.ObjID;
         }
         public bool IsObjectCheckedOut(ObjID id, bool updateFromServer) => v.Latest(id.Type, id.ID).ObjectCheckedOut;
@@ -262,6 +262,14 @@ namespace MFilesAPI
             SetProperty(ov, 21, MFDataType.MFDatatypeTimestamp, ov.LastModifiedUtc);
             SetProperty(ov, 23, MFDataType.MFDatatypeLookup, v.CurrentLoggedInUserID);
             return Vault.Copy(ov);
+        }
+
+        public ObjectVersion UndoCheckout(ObjVer objVer)
+        {
+            var ov = v.FindVersion(objVer);
+            if (!ov.ObjectCheckedOut) throw new InvalidOperationException("The object is not checked out.");
+            v.ObjectVersions.Remove(ov);
+            return Vault.Copy(v.Latest(ov.ObjVer.Type, ov.ObjVer.ID));
         }
 
         internal static void SetProperty(ObjectVersion ov, int pdef, MFDataType type, object value)
@@ -297,7 +305,7 @@ namespace MFilesAPI
                 var pd = v.PropertyDefs.FirstOrDefault(p => p.PropertyDef.ID == pv.PropertyDef)?.PropertyDef;
                 if (pd == null || !v.ObjectTypes.Any(o => o.ObjectType.ID == pd.ValueList && o.ObjectType.RealObjectType)) continue;
                 foreach (Lookup l in pv.TypedValue.GetValueAsLookups())
-                    if (v.ObjectVersions.Any(o => o.ObjVer.Type == pd.ValueList && o.ObjVer.ID == l.Item)) yield return (pd.ValueList, l);
+                    if (v.Versions(pd.ValueList, l.Item).Any()) yield return (pd.ValueList, l);
             }
         }
     }
@@ -333,6 +341,9 @@ namespace MFilesAPI
         {
             var ov = v.FindVersion(objVer);
             if (!ov.ObjectCheckedOut) throw new InvalidOperationException("The object must be checked out.");
+            int from = ov.Properties.SearchForProperty(39)?.TypedValue.GetLookupID() ?? -1, to = state.State.TypedValue.GetLookupID();
+            if (v.UserSession && from > 0 && !v.FindWorkflow(state.Workflow.TypedValue.GetLookupID()).StateTransitions.Any(t => t.FromState == from && t.ToState == to))
+                throw new InvalidOperationException($"There is no state transition from state {from} to state {to}.");
             VaultObjectOperations.SetProperty(ov, 38, MFDataType.MFDatatypeLookup, state.Workflow.TypedValue.GetLookupID());
             VaultObjectOperations.SetProperty(ov, 39, MFDataType.MFDatatypeLookup, state.State.TypedValue.GetLookupID());
             return Vault.Copy(ov);

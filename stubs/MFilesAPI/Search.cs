@@ -26,8 +26,7 @@ namespace MFilesAPI
             switch (e.Type)
             {
                 case MFExpressionType.MFExpressionTypePermissions:
-                    int user = c.TypedValue.GetLookupID();
-                    return ov.VisibleTo.Count == 0 || ov.VisibleTo.Any(id => id == user || (id < 0 && v.IsUserInGroup(user, -id)));
+                    return v.IsVisibleTo(ov, c.TypedValue.GetLookupID());
                 case MFExpressionType.MFExpressionTypeAnyField:
                     return ov.Properties.Any(p => Compare(p.TypedValue, c));
                 case MFExpressionType.MFExpressionTypeFileValue:
@@ -69,6 +68,7 @@ namespace MFilesAPI
                         case MFStatusType.MFStatusTypeIsLatestCheckedInVersion: return new TypedValue { DataType = MFDataType.MFDatatypeBoolean, Value = !ov.ObjectCheckedOut };
                         case MFStatusType.MFStatusTypeCheckedOutTo: return new TypedValue { DataType = MFDataType.MFDatatypeLookup, Value = ov.ObjectCheckedOut ? new Lookup { Item = ov.CheckedOutTo } : null };
                         case MFStatusType.MFStatusTypeObjectGUID: return new TypedValue { DataType = MFDataType.MFDatatypeText, Value = ov.ObjectGUID };
+                        case MFStatusType.MFStatusTypeExtension: return new TypedValue { DataType = MFDataType.MFDatatypeText, Value = ov.Files.FirstOrDefault()?.Extension };
                     }
                     break;
             }

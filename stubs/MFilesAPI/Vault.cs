@@ -26,6 +26,17 @@ namespace MFilesAPI
 
         private static readonly JsonSerializerSettings settings = new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore, TypeNameHandling = TypeNameHandling.None };
 
+        // The vault as a logged-in user sees it (an extension method's env.Vault): objects the user may not see are not
+        // there, unless the user has full control of the vault, and workflow states change only along state transitions.
+        public Vault ForUser(int user)
+        {
+            var session = (Vault)MemberwiseClone();
+            session.CurrentLoggedInUserID = user;
+            session.UserSession = true;
+            return session;
+        }
+        internal bool UserSession { get; private set; }
+
         public static Vault Load(string path) => JsonConvert.DeserializeObject<Vault>(File.ReadAllText(path), settings);
         public void Save(string path) => File.WriteAllText(path, JsonConvert.SerializeObject(this, Formatting.Indented, settings));
 
@@ -59,10 +70,10 @@ namespace MFilesAPI
         internal PropertyDefAdmin FindPropertyDef(int id) => PropertyDefs.FirstOrDefault(p => p.PropertyDef.ID == id) ?? throw new ArgumentException("Property definition not found: " + id);
         internal WorkflowAdmin FindWorkflow(int id) => Workflows.FirstOrDefault(w => w.Workflow.ID == id) ?? throw new ArgumentException("Workflow not found: " + id);
 
-        internal IEnumerable<ObjectVersion> Versions(int type, int id) => ObjectVersions.Where(v => v.ObjVer.Type == type && v.ObjVer.ID == id).OrderBy(v => v.ObjVer.Version);
+        internal IEnumerable<ObjectVersion> Versions(int type, int id) => ObjectVersions.Where(v => v.ObjVer.Type == type && v.ObjVer.ID == id && Sees(v)).OrderBy(v => v.ObjVer.Version);
         internal ObjectVersion Latest(int type, int id) => Versions(type, id).LastOrDefault() ?? throw new ArgumentException($"Object not found: {type}/{id}");
         internal ObjectVersion FindVersion(ObjVer ov) => ov.Version < 0 ? Latest(ov.Type, ov.ID) : Versions(ov.Type, ov.ID).FirstOrDefault(v => v.ObjVer.Version == ov.Version) ?? throw new ArgumentException($"Object version not found: {ov.Type}/{ov.ID}/{ov.Version}");
-        internal IEnumerable<ObjectVersion> LatestVersions() => ObjectVersions.GroupBy(v => (v.ObjVer.Type, v.ObjVer.ID)).Select(g => g.OrderBy(v => v.ObjVer.Version).Last());
+        internal IEnumerable<ObjectVersion> LatestVersions() => ObjectVersions.Where(Sees).GroupBy(v => (v.ObjVer.Type, v.ObjVer.ID)).Select(g => g.OrderBy(v => v.ObjVer.Version).Last());
 
         // Items of a value list: the built-in lists come from the structure, a real object type lists its objects.
         internal List<ValueListItem> Items(int valueList)
@@ -102,6 +113,10 @@ namespace MFilesAPI
             }
             return tv.Value.ToString();
         }
+
+        internal bool Sees(ObjectVersion ov) => !UserSession || IsVisibleTo(ov, CurrentLoggedInUserID)
+            || Users.Any(u => u.ID == CurrentLoggedInUserID && u.VaultRoles.HasFlag(MFUserAccountVaultRole.MFUserAccountVaultRoleFullControl));
+        internal bool IsVisibleTo(ObjectVersion ov, int user) => ov.VisibleTo.Count == 0 || ov.VisibleTo.Any(id => id == user || (id < 0 && IsUserInGroup(user, -id)));
 
         internal bool IsUserInGroup(int user, int group, int depth = 0)
         {

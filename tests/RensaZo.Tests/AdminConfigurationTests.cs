@@ -84,8 +84,8 @@ namespace RensaZo.Tests
         public void UpdateConfigurationSavesTheClientsConfiguration()
         {
             var app = Host.Start();
-            app.CallVaultExtensionMethod("RensaZo.UI.UpdateConfiguration", Configuration(c => c["UserInterface"]["HighlightColor"] = "#123456").ToString(), 1);
-            app.CallVaultExtensionMethod("RensaZo.UI.UpdateConfiguration", "not json", 1);
+            Assert.Equal("", app.CallVaultExtensionMethod("RensaZo.UI.UpdateConfiguration", Configuration(c => c["UserInterface"]["HighlightColor"] = "#123456").ToString(), 1));
+            Assert.StartsWith("error:", app.CallVaultExtensionMethod("RensaZo.UI.UpdateConfiguration", "not json", 1));
             Assert.Equal("#123456", app.ConfManager.Load(app.PermanentVault).UserInterface.HighlightColor);
             Assert.Equal("#123456", Host.Start(app.PermanentVault).Configuration.UserInterface.HighlightColor);
         }

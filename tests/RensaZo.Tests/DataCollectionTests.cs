@@ -43,6 +43,11 @@ namespace RensaZo.Tests
             Assert.EndsWith("mb", values["DataSize"].ToString());
 
             Assert.Equal(first.ActivationTime.AddDays(1), Collections(app, MFTaskState.MFTaskStateWaiting).Single().ActivationTime);
+
+            var failing = StartWith(Collection(2, "{Period:2,Interval:1,Time:'00:00:00'}").Replace("1002", "9999"));
+            failing.RunDueTasks(DateTime.Now);
+            Assert.Single(Collections(failing, MFTaskState.MFTaskStateFailed));
+            Assert.Single(Collections(failing, MFTaskState.MFTaskStateWaiting));
         }
 
         [Fact]
@@ -53,7 +58,8 @@ namespace RensaZo.Tests
                 Collection(2, "{Period:2,Interval:1,Time:'06:30:00'}"),
                 Collection(3, "{Period:3,Interval:1,DayOfWeek:2,Time:'07:00:00'}"),
                 Collection(4, "{Period:4,Interval:1,DayOfMonth:5,Time:'08:00:00'}"),
-                Collection(5, "{Period:5,Interval:1,Month:3,DayOfMonth:9,Time:'09:00:00'}"));
+                Collection(5, "{Period:5,Interval:1,Month:3,DayOfMonth:9,Time:'09:00:00'}"),
+                Collection(6, "{Period:3,Interval:2,DayOfWeek:2,Time:'07:00:00'}"));
             var times = Collections(app, MFTaskState.MFTaskStateWaiting).Select(t => t.ActivationTime).ToArray();
             var now = DateTime.Now;
             Assert.Equal(15, times[0].Minute);
@@ -66,7 +72,7 @@ namespace RensaZo.Tests
 
             app.RunDueTasks(DateTime.MaxValue);
             var next = Collections(app, MFTaskState.MFTaskStateWaiting).Select(t => t.ActivationTime).OrderBy(t => t).ToArray();
-            Assert.Equal(new[] { times[0].AddHours(1), times[1].AddDays(1), times[2].AddDays(7), times[3].AddMonths(1), times[4].AddYears(1) }.OrderBy(t => t), next);
+            Assert.Equal(new[] { times[0].AddHours(1), times[1].AddDays(1), times[2].AddDays(7), times[3].AddMonths(1), times[4].AddYears(1), times[5].AddDays(14) }.OrderBy(t => t), next);
         }
 
         [Fact]

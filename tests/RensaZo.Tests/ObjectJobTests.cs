@@ -34,6 +34,7 @@ namespace RensaZo.Tests
             var ids = app.Call("RensaZo.UI.GetObjectVersionByGUIDOfMultiple", "['{00000000-0000-0000-0000-00000000138A}/-1','{00000000-0000-0000-0000-000000000001}/2']");
             Assert.Equal("0/2/-1", (string)ids["{00000000-0000-0000-0000-00000000138A}/-1"]["key"]);
             Assert.Equal("#error#", (string)ids["{00000000-0000-0000-0000-000000000001}/2"]);
+            Assert.Equal("#error#", (string)app.Call("RensaZo.UI.GetObjectVersionByGUIDOfMultiple", "['{00000000-0000-0000-0000-00000000138A}/-1']", 3)["{00000000-0000-0000-0000-00000000138A}/-1"]);
         }
 
         [Fact]
@@ -48,6 +49,7 @@ namespace RensaZo.Tests
             var many = app.Call("RensaZo.UI.GetObjectRelationsDataOfMultiple", "{ObjVersions:['0/3/1','0/1/3'],Mode:2}")["Relations"];
             Assert.Empty((JObject)many["0/3/1"]);
             Assert.Equal("Process map notes", (string)many["0/1/3"]["0"]["members"][0]["name"]);
+            Assert.Equal("", app.CallVaultExtensionMethod("RensaZo.UI.GetObjectRelationsData", "0|2|-1|3", 3));
         }
 
         [Fact]
@@ -63,6 +65,8 @@ namespace RensaZo.Tests
             Assert.Equal(2, (int)visits["12"]["count"]);
             Assert.Equal(1, (int)visits["13"]["count"]);
             Assert.Equal(visits["13"].ToString(), visits["{00000000-0000-0000-0000-000000002335}"].ToString());
+            Assert.Empty(app.Call("RensaZo.UI.GetObjectHistoryData", "0|2", 3)["data"]);
+            Assert.Null(app.Call("RensaZo.UI.GetObjectHistoryVisitCount", "0|2", 3)["13"]);
         }
 
         [Fact]
@@ -75,7 +79,14 @@ namespace RensaZo.Tests
             Assert.Equal(4, latest.Version);
             Assert.Equal(13, vault.ObjectPropertyOperations.GetWorkflowState(latest, false).State.TypedValue.GetLookupID());
 
-            vault.ObjectOperations.CheckOut(new ObjID { Type = 0, ID = 2 });
+            var contractB = new ObjID { Type = 0, ID = 2 };
+            Assert.StartsWith("error:Object not found", app.CallVaultExtensionMethod("RensaZo.UI.OPOP.SetWorkflowState", "0|2|5|1|13|11", 3));
+            Assert.StartsWith("error:Cannot change object state. Object is not in state 12", app.CallVaultExtensionMethod("RensaZo.UI.OPOP.SetWorkflowState", "0|2|5|1|12|11", 2));
+            Assert.StartsWith("error:There is no state transition", app.CallVaultExtensionMethod("RensaZo.UI.OPOP.SetWorkflowState", "0|2|5|1|13|11", 2));
+            Assert.False(vault.ObjectOperations.IsObjectCheckedOut(contractB, false));
+            Assert.Equal(5, vault.ObjectOperations.GetLatestObjVer(contractB, false, false).Version);
+
+            vault.ObjectOperations.CheckOut(contractB);
             Assert.StartsWith("error:", app.CallVaultExtensionMethod("RensaZo.UI.OPOP.SetWorkflowState", "0|2|5|1|13|11", 1));
         }
 
@@ -91,6 +102,9 @@ namespace RensaZo.Tests
             Assert.Equal(new[] { 3, 5 }, content["Data"].Select(d => d.Count()));
             Assert.Equal(2, (int)content["Data"][1][0][1]);
             Assert.Equal("{}", app.CallVaultExtensionMethod("RensaZo.UI.WOP.StateTransitionsAsJSON", "99", 1));
+            var withText = app.Call("RensaZo.UI.WFOP.WorkflowContentData", "{workflow:1,pdef:[1005,1002]}")["data"]["Data"][0][0];
+            Assert.Equal("reviewed", (string)withText[1]);
+            Assert.Equal(1, (int)withText[2]);
         }
 
         [Fact]
@@ -106,6 +120,8 @@ namespace RensaZo.Tests
             var files = app.Call("RensaZo.UI.GetMFObjectFiledataOfMultiple", "['0/1/3/1/0','0/1/3/9/0']");
             Assert.Equal(uri, (string)files["0/1/3/1/0"]);
             Assert.Equal("#error#", (string)files["0/1/3/9/0"]);
+            foreach (var version in app.PermanentVault.ObjectVersions.Where(v => v.ObjVer.Type == 0 && v.ObjVer.ID == 1)) version.VisibleTo.Add(2);
+            Assert.Equal("#error#", (string)app.Call("RensaZo.UI.GetMFObjectFiledataOfMultiple", "['0/1/3/1/0']", 3)["0/1/3/1/0"]);
         }
 
         [Fact]

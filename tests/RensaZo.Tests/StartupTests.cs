@@ -59,6 +59,21 @@ namespace RensaZo.Tests
         }
 
         [Fact]
+        public void HomeContentTabsOfAnOlderConfigurationBecomeHomeViews()
+        {
+            var vault = Host.SampleVault();
+            var values = new NamedValues();
+            values["AdminConfiguration"] = "{UserInterface:{MapOverView:{MFViewContentTabs:[{ViewPath:'Root',Tabs:[{Name:'Map',CloseAfterViewNavigation:true,VisibleFor:[3]}]}]}}}";
+            vault.NamedValueStorageOperations.SetNamedValues(MFNamedValueType.MFAdminConfiguration, "MFiles.RensaZo.Configuration", values);
+            var app = Host.Start(vault);
+
+            var tab = app.ConfManager.Load(vault).UserInterface.MapOverView.Views.Single().Tabs.Single();
+            Assert.True(tab.ShowOnSelection);
+            Assert.True(tab.CloseAfterViewNavigation);
+            Assert.Equal(3, tab.VisibleFor.Single().ID);
+        }
+
+        [Fact]
         public void SecondStartChangesNothing()
         {
             var vault = Host.SampleVault();

@@ -1,4 +1,6 @@
 using System.Linq;
+using MFilesAPI;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -10,6 +12,8 @@ namespace RensaZo.Tests
     {
         private static string[] Names(JToken result) => result["Entries"].Select(e => (string)e["Name"]).ToArray();
 
+        private static void AddView(VaultApplication app, string json) => app.PermanentVault.Views.Add(JsonConvert.DeserializeObject<View>(json));
+
         [Fact]
         public void ViewsListsEveryViewWithLevelsAndLocation()
         {
@@ -20,6 +24,10 @@ namespace RensaZo.Tests
             Assert.Equal(1, (int)sub["Parent"]);
             Assert.Equal(new[] { 1002, 1004 }, sub["Levels"].Select(l => (int)l["Expression"]["DataPropertyValuePropertyDef"]));
             Assert.False((bool)sub["ViewLocation"]["Overlapping"]);
+
+            AddView(app, "{ID:20,Name:'Over customers',ViewLocation:{Overlapping:true,OverlappedFolder:{DataType:10,Value:[{Item:1}]}}}");
+            var over = app.Call("RensaZo.UI.VOP.Views", "")["Views"].Single(v => (string)v["Name"] == "Over customers");
+            Assert.Equal(1, (int)over["ViewLocation"]["OverlappedFolder"]["Value"]["ItemID"]);
         }
 
         [Fact]
@@ -30,6 +38,8 @@ namespace RensaZo.Tests
             Assert.Equal(new[] { "Contract A" }, Names(app.Call("RensaZo.UI.VOP.ViewContentData", "{View:1,Level:1,PropValues:{'0':{PDefID:1001,Value:1}},maxResults:0}")));
             Assert.Equal(new[] { "Process map notes" }, Names(app.Call("RensaZo.UI.VOP.ViewContentData", "{View:1,Level:1,PropValues:{'0':{PDefID:1001,Value:'empty'}},maxResults:0}")));
             Assert.Empty(Names(app.Call("RensaZo.UI.VOP.ViewContentData", "{View:999,Level:0,maxResults:0}")));
+            AddView(app, "{ID:20,Name:'By extension',Levels:[{Expression:{DataStatusValueType:11}}]}");
+            Assert.Equal(new[] { "Contract A" }, Names(app.Call("RensaZo.UI.VOP.ViewContentData", "{View:20,Level:1,StatusValues:{'0':{Type:11,Value:'svg'}},maxResults:0}")));
         }
 
         [Fact]
@@ -74,6 +84,10 @@ namespace RensaZo.Tests
             Assert.StartsWith("_tempsearch?limit=50&0_d=false&1_o=0", url);
             Assert.Contains("p100=2", url);
             Assert.EndsWith("&resultsFromEachRepository=true&includeUnmanaged=true", url);
+
+            app.PermanentVault.PropertyDefs.Add(JsonConvert.DeserializeObject<PropertyDefAdmin>("{PropertyDef:{ID:2000,Name:'Weight',DataType:3}}"));
+            AddView(app, "{ID:20,Name:'By weight',Levels:[{Expression:{DataPropertyValuePropertyDef:2000}}]}");
+            Assert.Contains("p2000=0&", (string)app.Call("RensaZo.UI.VOP.ViewWebSearchURL", "{View:20,Level:1,PropValues:{'0':{PDefID:2000,Value:'0'}},Results:50}")["URL"]);
         }
 
         [Fact]

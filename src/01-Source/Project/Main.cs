@@ -37,7 +37,7 @@ namespace RensaZo
                 ObjID objID = new ObjID();
                 objID.Type = type;
                 objID.ID = id;
-                ObjectVersions objectVersions = PermanentVault.ObjectOperations.GetHistory(objID);
+                ObjectVersions objectVersions = env.Vault.ObjectOperations.GetHistory(objID);
                 ret = "{\"data\":[";
                 for (int j = objectVersions.Count; j >= 1; j--)
                 {
@@ -84,7 +84,7 @@ namespace RensaZo
                 ObjID objID = new ObjID();
                 objID.Type = type;
                 objID.ID = id;
-                ObjectVersions objectVersions = PermanentVault.ObjectOperations.GetHistory(objID);
+                ObjectVersions objectVersions = env.Vault.ObjectOperations.GetHistory(objID);
                 Dictionary<string, JObject> dictionary = new Dictionary<string, JObject>();
                 ObjectVersion objectVersion = null;
                 ObjectVersionWorkflowState objectVersionWorkflowState = null;
@@ -100,15 +100,15 @@ namespace RensaZo
                 for (; index >= 1; index--)
                 {
                     objectVersion = objectVersions[index];
-                    objectVersionWorkflowState = PermanentVault.ObjectPropertyOperations.GetWorkflowState(objectVersion.ObjVer, false);
+                    objectVersionWorkflowState = env.Vault.ObjectPropertyOperations.GetWorkflowState(objectVersion.ObjVer, false);
                     
                     num = objectVersionWorkflowState.State.Value.GetLookupID();
 
                     if (!(propertyValue != null) || propertyValue.Value.GetLookupID() != num)
                     {
-                        PropertyValue property = PermanentVault.ObjectPropertyOperations.GetProperty(objectVersion.ObjVer, 23);
-                        PermanentVault.ValueListItemOperations.GetValueListItemByID(6, property.Value.GetLookupID());
-                        ValueListItem valueListItemByID2 = num > 0 ? PermanentVault.ValueListItemOperations.GetValueListItemByID(8, num) : null;
+                        PropertyValue property = env.Vault.ObjectPropertyOperations.GetProperty(objectVersion.ObjVer, 23);
+                        env.Vault.ValueListItemOperations.GetValueListItemByID(6, property.Value.GetLookupID());
+                        ValueListItem valueListItemByID2 = num > 0 ? env.Vault.ValueListItemOperations.GetValueListItemByID(8, num) : null;
                         if (dictionary.ContainsKey(num.ToString() ?? ""))
                         {
                             node = (dictionary[num.ToString() ?? ""]);
@@ -151,6 +151,7 @@ namespace RensaZo
         public string OPOPSetWorkflowState(EventHandlerEnvironment env)
         {
             string ret;
+            ObjectVersion oVersion = null;
             try
             {
                 string[] array = env.Input.Split('|');
@@ -165,19 +166,21 @@ namespace RensaZo
                 objver.ID = id;
                 objver.Version = version;
 
-                if(PermanentVault.ObjectOperations.IsObjectCheckedOut(objver.ObjID, false))
+                if(env.Vault.ObjectOperations.IsObjectCheckedOut(objver.ObjID, false))
                 {
                     ret = "error:Cannot change object state. Object is checked out";
                 }
                 else
                 {
-                    ObjectVersion oVersion = PermanentVault.ObjectOperations.CheckOut(objver.ObjID);
-                    ObjectVersionWorkflowState oVState = PermanentVault.ObjectPropertyOperations.GetWorkflowState(objver, true);
+                    oVersion = env.Vault.ObjectOperations.CheckOut(objver.ObjID);
+                    if (env.Vault.ObjectPropertyOperations.GetWorkflowState(oVersion.ObjVer, true).State.Value.GetLookupID() != oldState)
+                        throw new InvalidOperationException("Cannot change object state. Object is not in state " + oldState);
+                    ObjectVersionWorkflowState oVState = env.Vault.ObjectPropertyOperations.GetWorkflowState(objver, true);
                     
                     oVState.State.Value.SetValue(MFDataType.MFDatatypeLookup, newState);
 
-                    PermanentVault.ObjectPropertyOperations.SetWorkflowState(oVersion.ObjVer, oVState);
-                    PermanentVault.ObjectOperations.CheckIn(oVersion.ObjVer);
+                    env.Vault.ObjectPropertyOperations.SetWorkflowState(oVersion.ObjVer, oVState);
+                    env.Vault.ObjectOperations.CheckIn(oVersion.ObjVer);
 
                     ret = oVersion.ObjVer.Version + "";
                 }
@@ -185,6 +188,8 @@ namespace RensaZo
             catch (Exception ex)
             {
                 Logger.Error(ex);
+                if (oVersion != null)
+                    env.Vault.ObjectOperations.UndoCheckout(oVersion.ObjVer);
                 ret = "error:" + ex.Message;
             }
             return ret;

@@ -50,7 +50,7 @@ namespace RensaZo
             for (int vndx = 0; vndx < jssttrans.Count; vndx++)
             {
                 dynamic strans = jssttrans[vndx];
-                if (!(null != state && state.ID == strans.ToState))
+                if (!(null != state && state.ID == (int)strans.toState))
                 {
                     StateTransition admintrans = WOPFindAdminTransition(wfadm.StateTransitions, (int)strans.id);
                     JObject jstr = new JObject();

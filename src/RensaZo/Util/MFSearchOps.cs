@@ -634,7 +634,7 @@ namespace RensaZo.Util
 				case MFDataType.MFDatatypeFloating:
 					if (sc.TypedValue.Value != null)
                     {
-						webValue = ((double)sc.TypedValue.Value).ToString("#.#################", formatter);
+						webValue = ((double)sc.TypedValue.Value).ToString("#.#################;-#.#################;0", formatter);
 						webValue = webValue.Replace(".", "_s");
 					}
 					bWrote = true;

@@ -84,6 +84,9 @@ namespace RensaZo.Util
                         else
                             row.Insert(id, CreateTableValue("e"));
                         break;
+                    default:
+                        row.Insert(id, CreateTableValue(pv.TypedValue.DisplayValue));
+                        break;
                 }
 
             }
