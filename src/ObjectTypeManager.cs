@@ -80,7 +80,7 @@ namespace RensaZo
             store.PMapObjectTypeID = rensazoObjectType;
         }
 
-        public static void ApppendClassData(Vault vault, dynamic store) {
+        public static void AppendClassData(Vault vault, dynamic store) {
             // collect class data by valus in the valuelist
             CollectClassData(vault, store, BPMNCOLLABORATION_CLASS_ALIAS_NEW, "PMAP_CLASS_BPMN_COLLABORATION");
             CollectClassData(vault, store, FLOWCHART_CLASS_ALIAS_NEW, "PMAP_CLASS_FLOW_CHART");
@@ -89,7 +89,7 @@ namespace RensaZo
             CollectClassData(vault, store, WORKFLOW_CLASS_ALIAS_NEW, "PMAP_CLASS_WORKFLOW");
         }
 
-        public static void ApppendClassPropertyData(Vault vault, dynamic store)
+        public static void AppendClassPropertyData(Vault vault, dynamic store)
         {
             dynamic pdata = new JObject();
             // collect data per valuelist class

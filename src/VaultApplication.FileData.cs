@@ -22,17 +22,17 @@ namespace RensaZo
             var result = new JObject();
             try
             {
-                var dynObj = JsonConvert.DeserializeObject<dynamic>(env.Input);
-                for (int i = 0; i < dynObj.Count; i++)
+                var keys = JsonConvert.DeserializeObject<dynamic>(env.Input);
+                for (int i = 0; i < keys.Count; i++)
                 {
-                    string key = dynObj[i];
+                    string key = keys[i];
 
-                    var strs = key.Split('/');
-                    int type = int.Parse(strs[0]);
-                    int id = int.Parse(strs[1]);
-                    int version = int.Parse(strs[2]);
-                    int propertyId = int.Parse(strs[3]);
-                    int index = int.Parse(strs[4]);
+                    var parts = key.Split('/');
+                    int type = int.Parse(parts[0]);
+                    int id = int.Parse(parts[1]);
+                    int version = int.Parse(parts[2]);
+                    int propertyId = int.Parse(parts[3]);
+                    int index = int.Parse(parts[4]);
                     var objVer = new ObjVer() {Type = type, ID = id, Version = version};
                     try
                     {

@@ -47,7 +47,7 @@ namespace RensaZo
                     //Add additional search conditions
                     MFSearchOps.SCJSListToSearchCondition(vault, searchConditions, json.FilterProps);
 
-                    if ((!ua.VaultRoles.HasFlag(MFUserAccountVaultRole.MFUserAccountVaultRoleFullControl) && !login.ServerRoles.HasFlag(MFLoginServerRole.MFLoginServerRoleSystemAdministrator)))
+                    if (!ua.VaultRoles.HasFlag(MFUserAccountVaultRole.MFUserAccountVaultRoleFullControl) && !login.ServerRoles.HasFlag(MFLoginServerRole.MFLoginServerRoleSystemAdministrator))
                         //Add user conditions
                         MFSearchOps.UserVisibilityToQuery(vault, searchConditions, env.CurrentUserID);
 

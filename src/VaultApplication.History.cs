@@ -23,7 +23,7 @@ namespace RensaZo
     public partial class VaultApplication
         : ConfigurableVaultApplicationBase<RensaZoConfigurationV2>
     {     
-        #region Historial
+        #region History
         [VaultExtensionMethod("RensaZo.UI.GetObjectHistoryData", RequiredVaultAccess = MFVaultAccess.MFVaultAccessNone)]
         public string GetObjectHistoryData(EventHandlerEnvironment env)
         {
@@ -85,33 +85,33 @@ namespace RensaZo
                 objID.Type = type;
                 objID.ID = id;
                 ObjectVersions objectVersions = env.Vault.ObjectOperations.GetHistory(objID);
-                Dictionary<string, JObject> dictionary = new Dictionary<string, JObject>();
+                Dictionary<string, JObject> visitsByState = new Dictionary<string, JObject>();
                 ObjectVersion objectVersion = null;
                 ObjectVersionWorkflowState objectVersionWorkflowState = null;
-                PropertyValue propertyValue = null;
+                PropertyValue previousState = null;
                 int index = objectVersions.Count;
-                int num = 0;
+                int stateId = 0;
                 JObject node = new JObject();
                 ((dynamic)node).count = 0;
-                dictionary["0"] = node;
+                visitsByState["0"] = node;
 
-                dictionary["{00000000-0000-0000-0000-000000000000}"] = node;
+                visitsByState["{00000000-0000-0000-0000-000000000000}"] = node;
 
                 for (; index >= 1; index--)
                 {
                     objectVersion = objectVersions[index];
                     objectVersionWorkflowState = env.Vault.ObjectPropertyOperations.GetWorkflowState(objectVersion.ObjVer, false);
                     
-                    num = objectVersionWorkflowState.State.Value.GetLookupID();
+                    stateId = objectVersionWorkflowState.State.Value.GetLookupID();
 
-                    if (!(propertyValue != null) || propertyValue.Value.GetLookupID() != num)
+                    if (previousState == null || previousState.Value.GetLookupID() != stateId)
                     {
-                        PropertyValue property = env.Vault.ObjectPropertyOperations.GetProperty(objectVersion.ObjVer, 23);
-                        env.Vault.ValueListItemOperations.GetValueListItemByID(6, property.Value.GetLookupID());
-                        ValueListItem valueListItemByID2 = num > 0 ? env.Vault.ValueListItemOperations.GetValueListItemByID(8, num) : null;
-                        if (dictionary.ContainsKey(num.ToString() ?? ""))
+                        PropertyValue property = env.Vault.ObjectPropertyOperations.GetProperty(objectVersion.ObjVer, (int)MFBuiltInPropertyDef.MFBuiltInPropertyDefLastModifiedByUser);
+                        env.Vault.ValueListItemOperations.GetValueListItemByID((int)MFBuiltInValueList.MFBuiltInValueListUsers, property.Value.GetLookupID());
+                        ValueListItem stateItem = stateId > 0 ? env.Vault.ValueListItemOperations.GetValueListItemByID((int)MFBuiltInValueList.MFBuiltInValueListStates, stateId) : null;
+                        if (visitsByState.ContainsKey(stateId.ToString()))
                         {
-                            node = (dictionary[num.ToString() ?? ""]);
+                            node = visitsByState[stateId.ToString()];
                             ((dynamic)node).count = (int)((dynamic)node).count + 1;
                             ((dynamic)node).user = property.Value.GetLookupID();
                             ((dynamic)node).version = objectVersion.ObjVer.Version;
@@ -122,20 +122,19 @@ namespace RensaZo
                             ((dynamic)node).count = 1;
                             ((dynamic)node).user = property.Value.GetLookupID();
                             ((dynamic)node).version = objectVersion.ObjVer.Version;
-                            dictionary[num.ToString() ?? ""] = node;
-                            if (valueListItemByID2 != null)
+                            visitsByState[stateId.ToString()] = node;
+                            if (stateItem != null)
                             {
-                                dictionary[valueListItemByID2.ItemGUID] = node;
+                                visitsByState[stateItem.ItemGUID] = node;
                             }
                         }
                     }
-                    PropertyValue objectVersionWorkflowState_2 = objectVersionWorkflowState.Workflow;
-                    propertyValue = objectVersionWorkflowState.State;
+                    previousState = objectVersionWorkflowState.State;
                 }
                 
-                foreach(var item in dictionary)
+                foreach(var item in visitsByState)
                 {
-                    ((dynamic)jsonData)[item.Key] = item.Value;
+                    jsonData[item.Key] = item.Value;
                 }
 
                 

@@ -15,11 +15,11 @@ namespace RensaZo
 		[VaultExtensionMethod("RensaZo.UI.GetObjectVersionByGUIDOfMultiple", RequiredVaultAccess = MFilesAPI.MFVaultAccess.MFVaultAccessNone)]
 		public string GetObjectVersionByGUIDOfMultiple(EventHandlerEnvironment env)
 		{
-			dynamic r = new JObject();
+			dynamic result = new JObject();
 			try
 			{
 
-				var v = env.Vault;
+				var vault = env.Vault;
 
 
 				dynamic objs = JsonConvert.DeserializeObject<dynamic>(env.Input);
@@ -27,36 +27,36 @@ namespace RensaZo
 				for (int i = 0; i < objs.Count; i++)
 				{
 					string objGUID = (string)objs[i];
-					var oGUID = objGUID.Split('/');
+					var guidAndVersion = objGUID.Split('/');
 					try
 					{
-						var objid = v.ObjectOperations.GetObjIDByGUID(oGUID[0]);
+						var objid = vault.ObjectOperations.GetObjIDByGUID(guidAndVersion[0]);
 						dynamic id = new JObject();
 						dynamic objVer = new JObject();
-						dynamic prez = new JObject();
+						dynamic objectId = new JObject();
 						dynamic internalId = new JObject();
 						dynamic ver = new JObject();
 
 						internalId.internal_id = objid.ID;
-						prez.type = objid.Type;
-						prez.item_id = internalId;
+						objectId.type = objid.Type;
+						objectId.item_id = internalId;
 
-						objVer.obj_id = prez;
+						objVer.obj_id = objectId;
 						objVer.version = ver;
 
-						if (oGUID[1] == "-1") ver.type = 1;
+						if (guidAndVersion[1] == "-1") ver.type = 1;
 						else
 							ver.type = 4;
-						ver.internal_version = int.Parse(oGUID[1]);
+						ver.internal_version = int.Parse(guidAndVersion[1]);
 						id.obj_ver = objVer;
 
-						id.key = objid.Type.ToString() + "/" + objid.ID.ToString() + "/" + oGUID[1];
+						id.key = objid.Type.ToString() + "/" + objid.ID.ToString() + "/" + guidAndVersion[1];
 
-						r[objGUID] = id;
+						result[objGUID] = id;
 					}
 					catch (Exception)
 					{
-						r[objGUID] = "#error#";
+						result[objGUID] = "#error#";
 					}
 
 
@@ -69,7 +69,7 @@ namespace RensaZo
 			{
 				this.Logger.Error(ex);
 			}
-			return JsonConvert.SerializeObject(r);
+			return JsonConvert.SerializeObject(result);
 		}
 
 	}

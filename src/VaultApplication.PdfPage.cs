@@ -41,13 +41,13 @@ namespace RensaZo
             // Add legend text
             if (imgdata.title != null && ((string)imgdata.title).Length > 0)
             {
-                TextFragment LegendText1 = new TextFragment((string)imgdata.title);
-                LegendText1.TextState.Font = FontRepository.FindFont("Arial");
-                LegendText1.TextState.FontSize = 16;
-                LegendText1.TextState.FontStyle = FontStyles.Bold;
-                page.Paragraphs.Add(LegendText1);
+                TextFragment legendText = new TextFragment((string)imgdata.title);
+                legendText.TextState.Font = FontRepository.FindFont("Arial");
+                legendText.TextState.FontSize = 16;
+                legendText.TextState.FontStyle = FontStyles.Bold;
+                page.Paragraphs.Add(legendText);
 
-                titleRect = LegendText1.Rectangle;
+                titleRect = legendText.Rectangle;
             }
             
             // Figure out if we're trying to fit size to width or height of the page
@@ -96,7 +96,7 @@ namespace RensaZo
             }
 
             MemoryStream imgstream = new MemoryStream(((string)imgdata.data).ToBytes(Encoding.UTF8));
-            Aspose.Pdf.Image image1 = new Aspose.Pdf.Image
+            Aspose.Pdf.Image image = new Aspose.Pdf.Image
             {
                 FileType = Aspose.Pdf.ImageFileType.Svg,
                 ImageStream = imgstream,
@@ -104,8 +104,8 @@ namespace RensaZo
                 FixHeight = h * scale,
             };
 
-            image1.HorizontalAlignment = Aspose.Pdf.HorizontalAlignment.Center;
-            page.Paragraphs.Add(image1);
+            image.HorizontalAlignment = Aspose.Pdf.HorizontalAlignment.Center;
+            page.Paragraphs.Add(image);
         }
 
         /// <summary>

@@ -151,7 +151,7 @@ namespace RensaZo
 				Logger.Error(ex);
 			}
 
-			return (JsonConvert.SerializeObject(dObj));
+			return JsonConvert.SerializeObject(dObj);
         }
         
     }

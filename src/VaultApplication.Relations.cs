@@ -32,27 +32,27 @@ namespace RensaZo
 				    ov=env.Vault.ObjectOperations.GetLatestObjVer(ov.ObjID, true, true);
 				}
 				ObjectVersions ovs = env.Vault.ObjectOperations.GetRelationships(ov, mode);
-				Dictionary<int, RensaZo.Util.RelationsDataEentry> classCounts = new Dictionary<int, Util.RelationsDataEentry>();
+				Dictionary<int, RensaZo.Util.RelationsDataEntry> classCounts = new Dictionary<int, Util.RelationsDataEntry>();
 				for (int i=1;i <= ovs.Count; i++)
 			    {
-				    ObjectVersion x = (ObjectVersion)ovs[i];
+				    ObjectVersion x = ovs[i];
 					if (!x.Deleted)
 					{
-						if (!(classCounts.TryGetValue(x.ObjVer.Type,out RensaZo.Util.RelationsDataEentry e)))
-						{ classCounts[x.ObjVer.Type]=new Util.RelationsDataEentry(env.Vault.ObjectTypeOperations.GetObjectType(x.ObjVer.Type)); e = classCounts[x.ObjVer.Type]; }
+						if (!(classCounts.TryGetValue(x.ObjVer.Type,out RensaZo.Util.RelationsDataEntry e)))
+						{ classCounts[x.ObjVer.Type]=new Util.RelationsDataEntry(env.Vault.ObjectTypeOperations.GetObjectType(x.ObjVer.Type)); e = classCounts[x.ObjVer.Type]; }
 						e.count++;
-						e.ovap.Add(x);
+						e.objectVersions.Add(x);
 					}
 				}
 			    settings = "{";
 			    if (classCounts.Count > 0)
 			    {
-					foreach (KeyValuePair<int, RensaZo.Util.RelationsDataEentry> kv in classCounts)
+					foreach (KeyValuePair<int, RensaZo.Util.RelationsDataEntry> kv in classCounts)
 					{
 						settings += "\"" + kv.Key.ToString()+ "\":{\"nameSingular\":" + JsonConvert.ToString(kv.Value.type.NameSingular) + ",\"namePlural\":" + JsonConvert.ToString(kv.Value.type.NamePlural) + ",\"count\":"+ kv.Value.count.ToString()+ ",\"members\": [";
-						for (int i=0;i<kv.Value.ovap.Count;i++)
+						for (int i=0;i<kv.Value.objectVersions.Count;i++)
 						{
-							ObjectVersion x = kv.Value.ovap[i];
+							ObjectVersion x = kv.Value.objectVersions[i];
 							if (i>0)
 							{ settings += ",";}
 							settings += "{";

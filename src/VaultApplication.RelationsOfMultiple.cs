@@ -50,27 +50,27 @@ namespace RensaZo
                         (MFRelationshipsMode)LocalObjectsVersions.Mode
                         );
 
-                    // Organie data
+                    // Organize data
                     // Key: Object Type Id
-                    Dictionary<int, RelationsDataEentry> sdf = new Dictionary<int, RelationsDataEentry>();
+                    Dictionary<int, RelationsDataEntry> relationsByType = new Dictionary<int, RelationsDataEntry>();
                     for (int j = 1; j <= relations.Count; j++)
                     {
                         ObjectVersion ov = relations[j];
                         if (!ov.Deleted)
                         {
-                            if (!sdf.ContainsKey(ov.ObjVer.Type))
+                            if (!relationsByType.ContainsKey(ov.ObjVer.Type))
                             {
-                                sdf[ov.ObjVer.Type] = new RelationsDataEentry(vault.ObjectTypeOperations.GetObjectType(ov.ObjVer.Type));
+                                relationsByType[ov.ObjVer.Type] = new RelationsDataEntry(vault.ObjectTypeOperations.GetObjectType(ov.ObjVer.Type));
                             }
-                            sdf[ov.ObjVer.Type].count += 1;
-                            sdf[ov.ObjVer.Type].ovap.Add(ov);
+                            relationsByType[ov.ObjVer.Type].count += 1;
+                            relationsByType[ov.ObjVer.Type].objectVersions.Add(ov);
                         }
                     }
 
                     // Provide JSON
                     dynamic PerLocalObjectRelations = new Newtonsoft.Json.Linq.JObject();
                     JSON.Relations[objVerString] = PerLocalObjectRelations;
-                    foreach (var relationTypeKVP in sdf)
+                    foreach (var relationTypeKVP in relationsByType)
                     {
                         dynamic relationType = new Newtonsoft.Json.Linq.JObject();
                         PerLocalObjectRelations[relationTypeKVP.Key.ToString()] = relationType;
@@ -79,9 +79,9 @@ namespace RensaZo
                         relationType.count = relationTypeKVP.Value.count;
 
                         relationType.members = new Newtonsoft.Json.Linq.JArray();
-                        for (int k = 0; k < relationTypeKVP.Value.ovap.Count; k++)
+                        for (int k = 0; k < relationTypeKVP.Value.objectVersions.Count; k++)
                         {
-                            ObjectVersion relationObjectOv = relationTypeKVP.Value.ovap[k];
+                            ObjectVersion relationObjectOv = relationTypeKVP.Value.objectVersions[k];
                             ObjVer relationObjectLatestObjVer = vault.ObjectOperations.GetLatestObjVer(
                                 new ObjIDClass()
                                 {

@@ -18,7 +18,7 @@ namespace RensaZo
         {
             // The dynamic keyword bypasses compile checking.
 
-            dynamic tempResponseObj = new JObject();
+            dynamic response = new JObject();
             try
             {
                 Vault vault = this.PermanentVault;
@@ -43,20 +43,20 @@ namespace RensaZo
                         60
                         );
 
-                tempResponseObj.Count = searchResults.Count;
-                tempResponseObj.Entries = new JArray();
+                response.Count = searchResults.Count;
+                response.Entries = new JArray();
 
                 for (int ri = 1; ri <= searchResults.Count; ri++)
                 {
-                    ObjectVersion objVer = searchResults[ri];
+                    ObjectVersion objectVersion = searchResults[ri];
 
                     dynamic objResult = new JObject();
-                    objResult.Name = objVer.Title;
-                    objResult.ID = objVer.ObjVer.Type + "/" + objVer.ObjVer.ID + "/" + objVer.ObjVer.Version;
-                    objResult.Class = objVer.Class.ToString() ?? "";
+                    objResult.Name = objectVersion.Title;
+                    objResult.ID = objectVersion.ObjVer.Type + "/" + objectVersion.ObjVer.ID + "/" + objectVersion.ObjVer.Version;
+                    objResult.Class = objectVersion.Class.ToString();
                     
                     
-                    tempResponseObj.Entries.Add(objResult);
+                    response.Entries.Add(objResult);
                 }
             }
             catch (Exception ex)
@@ -65,7 +65,7 @@ namespace RensaZo
             }
 
             //return json
-            return JsonConvert.SerializeObject(tempResponseObj);
+            return JsonConvert.SerializeObject(response);
 
         }
     }

@@ -58,8 +58,8 @@ namespace RensaZo
 				obj.PMapClassData = new JObject();
 				obj.PMapClassPropertyData = new JObject();
 				ObjectTypeManager.AppendPMObjectType(vault, obj);
-				ObjectTypeManager.ApppendClassData(vault, obj.PMapClassData);
-				ObjectTypeManager.ApppendClassPropertyData(vault, obj.PMapClassPropertyData);
+				ObjectTypeManager.AppendClassData(vault, obj.PMapClassData);
+				ObjectTypeManager.AppendClassPropertyData(vault, obj.PMapClassPropertyData);
 
 				#endregion
 
@@ -78,10 +78,10 @@ namespace RensaZo
 				obj.UserRoles.vaultManageWorkflows = false;
 				obj.UserRoles.vaultManageCommonViews = false;
 
-				obj.UserRoles.serverSystemAdmin = ((int)loginAccount.ServerRoles & 1) != 0;
-				obj.UserRoles.vaultFullControl = ((int)userAccount.VaultRoles & 1) != 0;
-				obj.UserRoles.vaultManageWorkflows = ((int)userAccount.VaultRoles & 0x4000) != 0;
-				obj.UserRoles.vaultManageCommonViews = ((int)userAccount.VaultRoles & 0x2000) != 0;
+				obj.UserRoles.serverSystemAdmin = (loginAccount.ServerRoles & MFLoginServerRole.MFLoginServerRoleSystemAdministrator) != 0;
+				obj.UserRoles.vaultFullControl = (userAccount.VaultRoles & MFUserAccountVaultRole.MFUserAccountVaultRoleFullControl) != 0;
+				obj.UserRoles.vaultManageWorkflows = (userAccount.VaultRoles & MFUserAccountVaultRole.MFUserAccountVaultRoleManageWorkflows) != 0;
+				obj.UserRoles.vaultManageCommonViews = (userAccount.VaultRoles & MFUserAccountVaultRole.MFUserAccountVaultRoleManageCommonViews) != 0;
 
 				var groupIds = vault.UserGroupOperations.GetGroupsOfUserOrGroup(userId, false);
 

@@ -23,8 +23,6 @@ namespace RensaZo
 
                 int wfID = Int32.Parse(env.Input.Split('|')[0]);
 
-                TypedValue placeholder = new TypedValue();
-
                 WorkflowAdmin workFlow = vault.WorkflowOperations.GetWorkflowAdmin(wfID);
 
                 States states = vault.WorkflowOperations.GetWorkflowStates(wfID, null);

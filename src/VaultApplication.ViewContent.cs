@@ -78,8 +78,8 @@ namespace RensaZo
                     MFSearchOps.SCJSListToSearchCondition(vault, SCConditions, VOPRequest.FilterProps);
 
                     // Skip visibility test if the user is an administrator.
-                    if ((((int)userAccount.VaultRoles & (int)MFUserAccountVaultRole.MFUserAccountVaultRoleFullControl) == 0) &&
-                        (((int)loginAccount.ServerRoles & (int)MFLoginServerRole.MFLoginServerRoleSystemAdministrator) == 0))
+                    if ((userAccount.VaultRoles & MFUserAccountVaultRole.MFUserAccountVaultRoleFullControl) == 0 &&
+                        (loginAccount.ServerRoles & MFLoginServerRole.MFLoginServerRoleSystemAdministrator) == 0)
                     {
                         MFSearchOps.UserVisibilityToQuery(vault, SCConditions, env.CurrentUserID);
                     }
@@ -87,7 +87,7 @@ namespace RensaZo
                     // Run the search
                     MFilesAPI.ObjectSearchResults OSResults = vault.ObjectSearchOperations.SearchForObjectsByConditionsEx(
                         SCConditions, // Search conditions
-                        (MFSearchFlags)80, // Search Flags
+                        MFSearchFlags.MFSearchFlagLookInAllVersions | MFSearchFlags.MFSearchFlagReturnLatestVisibleVersion, // Search Flags
                         true, // Sort results
                         (int)VOPRequest.maxResults > 0 ? (int)VOPRequest.maxResults : 0, // 0 equals 200 by default.
                         60 // If SortResults = True, use this property to set MaxAcceptedValues. 0 equals 64 by default. -1 equals no maximum.
@@ -134,8 +134,8 @@ namespace RensaZo
                         VOPResult.ID = objVer.ObjVer.Type.ToString() + "/" + objVer.ObjVer.ID.ToString() + "/" + objVer.ObjVer.Version.ToString();
                         VOPResult.id = objVer.ObjVer.Type.ToString() + "/" + objVer.ObjVer.ID.ToString() + "/" + objVer.ObjVer.Version.ToString();
 
-                        VOPResult.Class = objVer.Class.ToString() ?? "";
-                        VOPResult.objclass = objVer.Class.ToString() ?? "";
+                        VOPResult.Class = objVer.Class.ToString();
+                        VOPResult.objclass = objVer.Class.ToString();
 
                         VOPResult.obj_ver = VOPResultObjVer;
 

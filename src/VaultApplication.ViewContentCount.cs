@@ -32,9 +32,9 @@ namespace RensaZo
                 dynamic jsonInput = JsonConvert.DeserializeObject<object>(env.Input);
                 var ids = MFViewOps.IDDictionary(vault, env.CurrentUserID);
                 var paths = ((string)jsonInput.path).Split('/');
-                var viewID = paths[0].Split('_');
-                var viewObject = PermanentVault.ViewOperations.GetViewIDByGUID(viewID[0]);
-                View view = ids.ContainsKey(viewObject) ? ids[viewObject] : null;
+                var viewSegments = paths[0].Split('_');
+                var viewID = PermanentVault.ViewOperations.GetViewIDByGUID(viewSegments[0]);
+                View view = ids.ContainsKey(viewID) ? ids[viewID] : null;
                 if (view != null)
                 {
                     SearchConditions conditions = new SearchConditions();

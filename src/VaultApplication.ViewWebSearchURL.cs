@@ -37,25 +37,25 @@ namespace RensaZo
             try {
 
                 Vault curVault = this.PermanentVault;
-                var tempObj = JsonConvert.DeserializeObject<dynamic>(env.Input);
+                var request = JsonConvert.DeserializeObject<dynamic>(env.Input);
 
                 curVault.ViewOperations.GetViewsAdmin(true, env.CurrentUserID);
                 Dictionary<int, View> viewsDict = MFViewOps.IDDictionary(curVault, env.CurrentUserID);
 
-                View targetView = (viewsDict.ContainsKey((int)tempObj.View)) ? viewsDict[(int)tempObj.View] : null;
+                View targetView = (viewsDict.ContainsKey((int)request.View)) ? viewsDict[(int)request.View] : null;
 
                 returnObj.URL = "_tempsearch?";
-                returnObj.URL += "limit=" + tempObj.Results;
+                returnObj.URL += "limit=" + request.Results;
                 
                 if(targetView != null)
                 {
                     SearchConditions additionConditions = new SearchConditionsClass();
-                    MFViewOps.ViewAndLevelToQuery(curVault, env.CurrentUserID, additionConditions, viewsDict, targetView, tempObj);
+                    MFViewOps.ViewAndLevelToQuery(curVault, env.CurrentUserID, additionConditions, viewsDict, targetView, request);
                     
                    
-                    MFSearchOps.PropertiesToQuery(curVault, env.CurrentUserID, additionConditions, tempObj.FilterProps);
+                    MFSearchOps.PropertiesToQuery(curVault, env.CurrentUserID, additionConditions, request.FilterProps);
 
-                    MFSearchOps.GroupingDimensionsToQuery(curVault, additionConditions, tempObj.GroupingDimensions);
+                    MFSearchOps.GroupingDimensionsToQuery(curVault, additionConditions, request.GroupingDimensions);
                     
                     
                     System.Globalization.CultureInfo cultureInfo = System.Globalization.CultureInfo.CreateSpecificCulture("en-US");
@@ -73,7 +73,7 @@ namespace RensaZo
                     {
                         if (j > 9) { returnObj.URL += "&" + j + "_" + convertedFilters2[j]; }
                         else { returnObj.URL += "&0" + j + "_" + convertedFilters2[j]; }
-                        //如果大于9 就不加0 
+                        // no leading 0 from 10 on
                     }
                        
                     

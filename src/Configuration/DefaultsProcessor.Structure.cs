@@ -39,7 +39,7 @@ namespace RensaZo.Configuration
                         }
                         else
                         {
-                            localname = prodef.PropertyDef.ID.ToString() ?? "";
+                            localname = prodef.PropertyDef.ID.ToString();
                         }
                     }
                     else

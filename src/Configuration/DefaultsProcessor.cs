@@ -24,8 +24,8 @@ namespace RensaZo.Configuration
                         PropertyDefAdmin pda4 = pdef.PredefinedID >= 0 ? vault.PropertyDefOperations.GetPropertyDefAdmin(pdef.PredefinedID) : null;
                         if (pda4 != null)
                         {
-                            List<MetadataProperty> mplist = metasection.Properties.FindAll(x => x.Identifier.ToString() == (pdef.PredefinedID.ToString() ?? ""));
-                            metasection.Properties.RemoveAll(x => x.Identifier.ToString() == (pdef.PredefinedID.ToString() ?? ""));
+                            List<MetadataProperty> mplist = metasection.Properties.FindAll(x => x.Identifier.ToString() == pdef.PredefinedID.ToString());
+                            metasection.Properties.RemoveAll(x => x.Identifier.ToString() == pdef.PredefinedID.ToString());
                             MetadataProperty mp = mplist.Count > 0 ? mplist[0] : null;
                             if (mp == null) mp = new MetadataProperty() { Identifier = pdef.PredefinedID, Tooltip = (defobjdata != null && defobjdata.DefObj != null ? defobjdata.DefObj.Description : "") };
                             metasection.Properties.Insert(defdata.IndexSectionProps[defdata.SectionLevel]++, mp);
@@ -76,8 +76,8 @@ namespace RensaZo.Configuration
                 switch (pdef.Type)
                 {
                     case DefaultsPropDef.PropType.Predefined:
-                        if (metasection != null) metasection.Properties.RemoveAll(x => x.Identifier.ToString() == (pdef.PredefinedID.ToString() ?? ""));
-                        if (metasectionOld != null) metasectionOld.Properties.RemoveAll(x => x.Identifier.ToString() == (pdef.PredefinedID.ToString() ?? ""));
+                        if (metasection != null) metasection.Properties.RemoveAll(x => x.Identifier.ToString() == pdef.PredefinedID.ToString());
+                        if (metasectionOld != null) metasectionOld.Properties.RemoveAll(x => x.Identifier.ToString() == pdef.PredefinedID.ToString());
                         break;
 
                     case DefaultsPropDef.PropType.Custom:

@@ -144,7 +144,7 @@ namespace RensaZo.Util
             {
             case MFExpressionType.MFExpressionTypeTypedValue:
                 {
-                    var nTV = para.TypedValues[idx.ToString() ?? ""];
+                    var nTV = para.TypedValues[idx.ToString()];
                     if (nTV != null)
                     {
                         _TypedValueToQuery(vault, query, level, level.Expression.DataTypedValueDatatype, level.Expression.DataTypedValueValueList, level.Expression.DataTypedValueDataFunction, nTV.Value);
@@ -153,7 +153,7 @@ namespace RensaZo.Util
                 break;
             case MFExpressionType.MFExpressionTypePropertyValue:
                 {
-                    var nPV = para.PropValues[idx.ToString() ?? ""];
+                    var nPV = para.PropValues[idx.ToString()];
                     if (nPV != null && (int)nPV.PDefID >= 0)
                     {
                         PropertyDef PD = vault.PropertyDefOperations.GetPropertyDef((int)nPV.PDefID);
@@ -163,7 +163,7 @@ namespace RensaZo.Util
                 break;
             case MFExpressionType.MFExpressionTypeStatusValue:
                 {
-                    var nSV = para.StatusValues[idx.ToString() ?? ""];
+                    var nSV = para.StatusValues[idx.ToString()];
                     if (nSV != null)
                     {
                         _StatusValueToQuery(vault, query, level, (MFStatusType)nSV.Type, nSV.Value);
@@ -172,7 +172,7 @@ namespace RensaZo.Util
                 break;
             case MFExpressionType.MFExpressionTypeObjectIDSegment:
                 {
-                    var oTV = para.IDSegments[idx.ToString() ?? ""];
+                    var oTV = para.IDSegments[idx.ToString()];
                     if (oTV != null)
                     {
                         SearchCondition nCond = new SearchConditionClass();

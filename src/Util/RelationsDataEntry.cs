@@ -3,13 +3,13 @@ using MFilesAPI;
 
 namespace RensaZo.Util
 {
-    class RelationsDataEentry
+    class RelationsDataEntry
     {
         public ObjType type;
         public int count;
-        public List<ObjectVersion> ovap = new List<ObjectVersion>();
+        public List<ObjectVersion> objectVersions = new List<ObjectVersion>();
 
-        public RelationsDataEentry(ObjType type)
+        public RelationsDataEntry(ObjType type)
         {
             this.type = type;
         }
