@@ -70,8 +70,7 @@ namespace RensaZo
 
         IEnumerable<ValidationFinding> RensaZoValidator(RensaZoConfigurationV2 arg)
         {
-            var ret = ConfigProcessor.validate(arg);
-            return ret;
+            return ConfigProcessor.validate(arg);
         }
         void RensaZoChangedHandler(RensaZoConfigurationV2 oldConfig, RensaZoConfigurationV2 newConfig)
         {
@@ -79,7 +78,7 @@ namespace RensaZo
             {
                 app.Configuration = newConfig;
                 if (dismissChanges) { return; }
-                var taskQueueId = app.TaskManager.AddTask(
+                app.TaskManager.AddTask(
                     app.PermanentVault,
                     "RensaZo.Configuration",
                     "UpdateConfiguration",
@@ -90,8 +89,6 @@ namespace RensaZo
             {
                 SysUtils.ReportErrorToEventLog("RensaZo", ex);
             }
-            finally
-            { }
         }
     }
 }

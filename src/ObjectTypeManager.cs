@@ -50,7 +50,7 @@ namespace RensaZo
         const string PMAP_PROP_TABTITLE_ALIAS = "PMAP_PROPERTY_MAPTITLE";          // DEPRECATED
         public const string PMAP_PROP_TABTITLE_ALIAS_NEW = "M-Files.ProcessMaps.Property.TabTitle";  // New alias
 
-        // Tap Focus property
+        // Tab Focus property
         const string PMAP_PROP_TABFOCUS_ALIAS = "PMAP_PROPERTY_MAPFOCUS";          // DEPRECATED
         public const string PMAP_PROP_TABFOCUS_ALIAS_NEW = "M-Files.ProcessMaps.Property.TabFocus";  // New alias
 
@@ -82,11 +82,11 @@ namespace RensaZo
 
         public static void AppendClassData(Vault vault, dynamic store) {
             // collect class data by valus in the valuelist
-            CollectClassData(vault, store, BPMNCOLLABORATION_CLASS_ALIAS_NEW, "PMAP_CLASS_BPMN_COLLABORATION");
-            CollectClassData(vault, store, FLOWCHART_CLASS_ALIAS_NEW, "PMAP_CLASS_FLOW_CHART");
-            CollectClassData(vault, store, EPCDIAGRAM_CLASS_ALIAS_NEW, "PMAP_CLASS_EPC_DIAGRAM");
-            CollectClassData(vault, store, PORTFOLIO_CLASS_ALIAS_NEW, "PMAP_CLASS_PORTFOLIO");
-            CollectClassData(vault, store, WORKFLOW_CLASS_ALIAS_NEW, "PMAP_CLASS_WORKFLOW");
+            CollectClassData(vault, store, BPMNCOLLABORATION_CLASS_ALIAS_NEW, BPMNCOLLABORATION_MAPTYPE);
+            CollectClassData(vault, store, FLOWCHART_CLASS_ALIAS_NEW, FLOWCHART_MAPTYPE);
+            CollectClassData(vault, store, EPCDIAGRAM_CLASS_ALIAS_NEW, EPCDIAGRAM_MAPTYPE);
+            CollectClassData(vault, store, PORTFOLIO_CLASS_ALIAS_NEW, PORTFOLIO_MAPTYPE);
+            CollectClassData(vault, store, WORKFLOW_CLASS_ALIAS_NEW, WORKFLOW_MAPTYPE);
         }
 
         public static void AppendClassPropertyData(Vault vault, dynamic store)
@@ -100,7 +100,7 @@ namespace RensaZo
             CollectClassPropertyData(vault, pdata, PMAP_PROP_HIDE_ALIAS_NEW, PMAP_PROP_HIDE_ALIAS);
 
             // store property data per class
-            store["PMAP_CLASS_WORKFLOW"] = pdata;
+            store[WORKFLOW_MAPTYPE] = pdata;
         }
 
         private static void CollectClassData(Vault vault, dynamic store, string alias, string maptype) {
@@ -135,7 +135,7 @@ namespace RensaZo
         // create object types as needed
         public static Dictionary<string, ObjTypeAdmin> CreateObjectTypes(Vault vault) {
             // collect the data to be returned to the caller
-            var rVal = new Dictionary<string, ObjTypeAdmin>();
+            var result = new Dictionary<string, ObjTypeAdmin>();
 
             // find or create object type 
             dynamic alias2guid = PMapAliasToGUID.ReadFromNamedValues(vault);
@@ -177,7 +177,7 @@ namespace RensaZo
                 // store alias to class guid
                 var valueListItem = vault.ValueListItemOperations.GetValueListItemByID((int)MFBuiltInValueList.MFBuiltInValueListClasses, oca[1].ID);
                 if (valueListItem != null) {
-                    PMapAliasToGUID.AddObjectClass(alias2guid, "PMAP_CLASS_BPMN_COLLABORATION", valueListItem.ItemGUID);
+                    PMapAliasToGUID.AddObjectClass(alias2guid, BPMNCOLLABORATION_CLASS_ALIAS, valueListItem.ItemGUID);
                 }
 
                 CreatePMObjClass(vault, alias2guid, ota, FLOWCHART_CLASS_NAME, new string[] { FLOWCHART_CLASS_ALIAS_NEW, FLOWCHART_CLASS_ALIAS });
@@ -202,7 +202,7 @@ namespace RensaZo
                 PMapAliasToGUID.AddObjectType(alias2guid, new string[] { PMAP_OBJECTTYPE_ALIAS_NEW, PMAP_OBJECTTYPE_ALIAS }, ota.ObjectType.GUID);
 
                 // add to result list
-                rVal.Add(PMAP_OBJECTTYPE_ALIAS_NEW, ota);
+                result.Add(PMAP_OBJECTTYPE_ALIAS_NEW, ota);
             } else {
                 // Process object type already exists, check for updates
                 var ota = UpdatePMObjectType(vault, vault.ObjectTypeOperations.GetObjectTypeAdmin(objtypeid), new string[] { PMAP_OBJECTTYPE_ALIAS_NEW });
@@ -238,7 +238,7 @@ namespace RensaZo
                     vault.ClassOperations.UpdateObjectClassAdmin(diagram);
                     var valueListItem = vault.ValueListItemOperations.GetValueListItemByID((int)MFBuiltInValueList.MFBuiltInValueListClasses, diagram.ID);
                     if (valueListItem != null) {
-                        PMapAliasToGUID.AddObjectClass(alias2guid, "PMAP_CLASS_BPMN_COLLABORATION", valueListItem.ItemGUID);
+                        PMapAliasToGUID.AddObjectClass(alias2guid, BPMNCOLLABORATION_CLASS_ALIAS, valueListItem.ItemGUID);
                     }
                 }
                 ObjectClassAdmin flowchart = UpdatePMObjClass(vault, alias2guid, ota, FLOWCHART_CLASS_NAME, new string[] { FLOWCHART_CLASS_ALIAS_NEW, FLOWCHART_CLASS_ALIAS }, new string[] { FLOWCHART_CLASS_ALIAS_NEW });
@@ -277,12 +277,12 @@ namespace RensaZo
                 PMapAliasToGUID.AddObjectType(alias2guid, new string[] { PMAP_OBJECTTYPE_ALIAS_NEW, PMAP_OBJECTTYPE_ALIAS }, ota.ObjectType.GUID);
 
                 // add to result list
-                rVal.Add(PMAP_OBJECTTYPE_ALIAS_NEW, ota);
+                result.Add(PMAP_OBJECTTYPE_ALIAS_NEW, ota);
             }
 
             // store alias to GUID info
             PMapAliasToGUID.StoreToNamedValues(vault, alias2guid);
-            return rVal;
+            return result;
         }
 
         private static ObjTypeAdmin UpdatePMObjectType(Vault vault, ObjTypeAdmin ota, string[] aliases) {
@@ -377,7 +377,7 @@ namespace RensaZo
                 pda.PropertyDef.Name = "Map Workflow";
                 pda.PropertyDef.BasedOnValueList = true;
                 pda.PropertyDef.DataType = MFDataType.MFDatatypeLookup;
-                pda.PropertyDef.ValueList = 7;
+                pda.PropertyDef.ValueList = (int)MFBuiltInValueList.MFBuiltInValueListWorkflows;
                 pda.PropertyDef.AllObjectTypes = false;
                 pda.PropertyDef.ObjectType = objecttype;
                 pda.PropertyDef.ObjectsSearchableByThisProperty = true;

@@ -307,7 +307,7 @@ namespace RensaZo
                 License.Evaluate(vaultPersistent, false);
 
                 Dictionary<string, ObjTypeAdmin> objectTypes = ObjectTypeManager.CreateObjectTypes(vaultPersistent);
-                _ = objectTypes["M-Files.ProcessMaps.ObjType.ProcessMap"];
+                _ = objectTypes[ObjectTypeManager.PMAP_OBJECTTYPE_ALIAS_NEW];
 
                 ConfigProcessor.PopulateConfiguration(vaultPersistent, ConfManager, Configuration);
                 ViewManager.InitializeSubViews(vaultPersistent, objectTypes, (int)Configuration.UserInterface.MapObjectsView);

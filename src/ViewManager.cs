@@ -11,31 +11,31 @@ namespace RensaZo
 
 		public static MFilesAPI.View LookupPMapObjectsView(RensaZoConfigurationV2 pmconfig, Views views)
 		{
-			MFilesAPI.View obj = null;
+			MFilesAPI.View objectsView = null;
 
 			if (pmconfig.UserInterface.MapObjectsView != null)
 			{
-				for (int num = 1; num <= views.Count; num++)
+				for (int i = 1; i <= views.Count; i++)
 				{
-					MFilesAPI.View view = views[num];
+					MFilesAPI.View view = views[i];
 					if (view.ID == pmconfig.UserInterface.MapObjectsView.ID)
 					{
-						obj = view;
+						objectsView = view;
 						break;
 					}
 				}
 			}
 
-			if (obj == null)
+			if (objectsView == null)
 			{
-				obj = MFViewOps.FindViewByName(views, "PMAP Objects");
-				if (obj == null)
+				objectsView = MFViewOps.FindViewByName(views, "PMAP Objects");
+				if (objectsView == null)
 				{
-					obj = MFViewOps.FindViewByName(views, PMAP_OBJECTVIEW_NAME);
+					objectsView = MFViewOps.FindViewByName(views, PMAP_OBJECTVIEW_NAME);
 				}
 			}
 
-			return obj;
+			return objectsView;
 		}
 
 		public static bool CheckRootView(Vault vault, RensaZoConfigurationV2 pmconfig)
@@ -62,12 +62,12 @@ namespace RensaZo
 
 		public static void InitializeSubViews(Vault vault, Dictionary<string, ObjTypeAdmin> objtypes, int pmapObjView)
 		{
-			ObjTypeAdmin objTypeAdmin = objtypes["M-Files.ProcessMaps.ObjType.ProcessMap"];
+			ObjTypeAdmin objTypeAdmin = objtypes[ObjectTypeManager.PMAP_OBJECTTYPE_ALIAS_NEW];
 			Views viewsAdmin = vault.ViewOperations.GetViewsAdmin(true, vault.CurrentLoggedInUserID);
 			MFilesAPI.View parent = MFViewOps.FindViewByID(viewsAdmin, pmapObjView);
 			CreateViewAllProcessMaps(vault, viewsAdmin, parent, "All Process Maps", objTypeAdmin.ObjectType);
 			CreateViewAllObjects(vault, viewsAdmin, parent, "All Objects", objTypeAdmin.ObjectType);
-			CreateViewAllDdocuments(vault, viewsAdmin, parent, "All Documents");
+			CreateViewAllDocuments(vault, viewsAdmin, parent, "All Documents");
 			CreateViewImages(vault, viewsAdmin, parent, "Images PNG", "*.png");
 			CreateViewImages(vault, viewsAdmin, parent, "Images JPG", "*.jpg");
 			CreateViewImages(vault, viewsAdmin, parent, "Images SVG", "*.svg");
@@ -188,7 +188,7 @@ namespace RensaZo
 			return view;
 		}
 
-		private static MFilesAPI.View CreateViewAllDdocuments(Vault vault, Views views, MFilesAPI.View parent, string name)
+		private static MFilesAPI.View CreateViewAllDocuments(Vault vault, Views views, MFilesAPI.View parent, string name)
 		{
 			MFilesAPI.View view = MFViewOps.FindViewByName(views, name);
 			if (view != null)

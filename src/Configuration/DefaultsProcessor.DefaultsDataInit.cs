@@ -15,7 +15,7 @@ namespace RensaZo.Configuration {
                 MFViews = vault.ViewOperations.GetViewsAdmin(true, vault.CurrentLoggedInUserID);
                 MFViewPMapObjects = ViewManager.LookupPMapObjectsView(Config, MFViews);
 
-                ProcessMap = PMapAliasToGUID.ResolveObjectTypeAdminByAlias(vault, AliasToGUID, "M-Files.ProcessMaps.ObjType.ProcessMap", true, false);
+                ProcessMap = PMapAliasToGUID.ResolveObjectTypeAdminByAlias(vault, AliasToGUID, ObjectTypeManager.PMAP_OBJECTTYPE_ALIAS_NEW, true, false);
 
                 ProcessMapClasses = vault.ClassOperations.GetObjectClassesAdmin(ProcessMap.ObjectType.ID);
                 for (var i = 1; i <= ProcessMapClasses.Count; i++) {
@@ -64,7 +64,7 @@ namespace RensaZo.Configuration {
                 IEnumerable<JToken> keys2 = RensazoMetacardV2.SelectTokens("$.SubRules[?(@.Name == 'RensaZo.Sections')]");
                 RensazoSecMetacardV2 = NewtJson.FindFirstJToken(keys2);
                 if (RensazoSecMetacardV2 == null) {
-                    RensazoSecMetacardV2 = MFMetacard.CreateMFMetacardSectionV2("RensaZo.Sections", "RensaZo.Sections", "", new string[] { "M-Files.ProcessMaps.ObjType.ProcessMap" });
+                    RensazoSecMetacardV2 = MFMetacard.CreateMFMetacardSectionV2("RensaZo.Sections", "RensaZo.Sections", "", new string[] { ObjectTypeManager.PMAP_OBJECTTYPE_ALIAS_NEW });
                     RensazoSecMetacardV2.Behavior.Groups[0].IsHidden = true;
                     MFMetacard.AppendMFMetacardSectionV2(RensazoMetacardV2, RensazoSecMetacardV2, true);
                     if (NewtJson.CountJTokens(MetacardPropGroupsV2.SelectTokens("$[?(@ == 'RensaZo.Sections')]")) == 0) {
@@ -73,7 +73,7 @@ namespace RensaZo.Configuration {
                 }
                 RensazoSecMetacardPrimary = RensazoMetacardPrimary.rules[RensazoSecMetacardV2.Guid.ToString()];
                 if (RensazoSecMetacardPrimary == null) {
-                    RensazoSecMetacardPrimary = MFMetacard.CreateMFMetacardSectionPrimary("RensaZo.Sections", "RensaZo.Sections", "", 1000 + NewtJson.CountJTokens(RensazoMetacardPrimary.rules.Properties()), true, false, false, true, new string[] { "M-Files.ProcessMaps.ObjType.ProcessMap" });
+                    RensazoSecMetacardPrimary = MFMetacard.CreateMFMetacardSectionPrimary("RensaZo.Sections", "RensaZo.Sections", "", 1000 + NewtJson.CountJTokens(RensazoMetacardPrimary.rules.Properties()), true, false, false, true, new string[] { ObjectTypeManager.PMAP_OBJECTTYPE_ALIAS_NEW });
                     MFMetacard.AppendMFMetacardSectionPrimary(RensazoMetacardPrimary, RensazoSecMetacardPrimary, RensazoSecMetacardV2.Guid);
                 }
             }
