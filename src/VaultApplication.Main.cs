@@ -117,7 +117,7 @@ namespace RensaZo
 
             DateTime end = DateTime.Now;
             string message = " Update " + job.Directive.wfcollection.Workflow?.ToString();
-            message = message + " took " + ((end.Ticks - start.Ticks) / 10000L).ToString() + "ms";
+            message = message + " took " + ((end.Ticks - start.Ticks) / TimeSpan.TicksPerMillisecond).ToString() + "ms";
 
             switch (job.TaskInfo.State)
             {

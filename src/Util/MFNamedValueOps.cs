@@ -12,13 +12,11 @@ namespace RensaZo.Util
             dynamic values = JsonConvert.DeserializeObject<dynamic>(contents);
             string key = values.ID;
 
-            NamedValues timestamps = ((vault.NamedValueStorageOperations) as
-                                      IVaultNamedValueStorageOperations).GetNamedValues(MFNamedValueType.MFSystemAdminConfiguration, nspace);
+            NamedValues namedValues = vault.NamedValueStorageOperations.GetNamedValues(MFNamedValueType.MFSystemAdminConfiguration, nspace);
 
-            timestamps.set_Value(key, contents);
+            namedValues.set_Value(key, contents);
 
-            (vault.NamedValueStorageOperations as
-                IVaultNamedValueStorageOperations).SetNamedValues(MFNamedValueType.MFSystemAdminConfiguration, nspace, timestamps);
+            vault.NamedValueStorageOperations.SetNamedValues(MFNamedValueType.MFSystemAdminConfiguration, nspace, namedValues);
             return values;
         }
             
@@ -27,21 +25,18 @@ namespace RensaZo.Util
             string contents = File.ReadAllText(filepath);
             dynamic values = JsonConvert.DeserializeObject<dynamic>(contents);
 
-            NamedValues timestamps = ((vault.NamedValueStorageOperations) as
-                                      IVaultNamedValueStorageOperations).GetNamedValues(MFNamedValueType.MFSystemAdminConfiguration, nspace);
+            NamedValues namedValues = vault.NamedValueStorageOperations.GetNamedValues(MFNamedValueType.MFSystemAdminConfiguration, nspace);
 
-            timestamps.set_Value(key, contents);
+            namedValues.set_Value(key, contents);
 
-            (vault.NamedValueStorageOperations as
-                IVaultNamedValueStorageOperations).SetNamedValues(MFNamedValueType.MFSystemAdminConfiguration, nspace, timestamps);
+            vault.NamedValueStorageOperations.SetNamedValues(MFNamedValueType.MFSystemAdminConfiguration, nspace, namedValues);
             return values;
         }
 
         public static object ReadNamedValuesJSONFromStorage(Vault vault, string nspace, string key)
         {
-            string contents = (((vault.NamedValueStorageOperations) as
-                                      IVaultNamedValueStorageOperations).GetNamedValues(MFNamedValueType.MFSystemAdminConfiguration, nspace)
-                .get_Value(key)).ToString();
+            string contents = vault.NamedValueStorageOperations.GetNamedValues(MFNamedValueType.MFSystemAdminConfiguration, nspace)
+                .get_Value(key).ToString();
 
             if(contents.Length==0)
             {
@@ -54,30 +49,26 @@ namespace RensaZo.Util
 
         public static string ReadNamedValuesKeyFromStorage(Vault vault, string nspace, string key)
         {
-            string contents = (((vault.NamedValueStorageOperations) as
-                                      IVaultNamedValueStorageOperations).GetNamedValues(MFNamedValueType.MFSystemAdminConfiguration, nspace)
-                .get_Value(key)).ToString();
+            string contents = vault.NamedValueStorageOperations.GetNamedValues(MFNamedValueType.MFSystemAdminConfiguration, nspace)
+                .get_Value(key).ToString();
 
             return contents;
         }
 
         public static void WriteNamedValuesToStorage(Vault vault, string nspace, string key, string value)
         {
-            NamedValues timestamps = ((vault.NamedValueStorageOperations) as
-                                      IVaultNamedValueStorageOperations).GetNamedValues(MFNamedValueType.MFSystemAdminConfiguration, nspace);
+            NamedValues namedValues = vault.NamedValueStorageOperations.GetNamedValues(MFNamedValueType.MFSystemAdminConfiguration, nspace);
 
-            timestamps.set_Value(key, value);
+            namedValues.set_Value(key, value);
 
-            (vault.NamedValueStorageOperations as
-                IVaultNamedValueStorageOperations).SetNamedValues(MFNamedValueType.MFSystemAdminConfiguration, nspace, timestamps);
+            vault.NamedValueStorageOperations.SetNamedValues(MFNamedValueType.MFSystemAdminConfiguration, nspace, namedValues);
 
             return;
         }
 
         public static void RemoveNamedValuesFromStorage(Vault vault, Strings keys , string nspace)
         {
-            (vault.NamedValueStorageOperations as
-                IVaultNamedValueStorageOperations).RemoveNamedValues(MFNamedValueType.MFSystemAdminConfiguration, nspace, keys);
+            vault.NamedValueStorageOperations.RemoveNamedValues(MFNamedValueType.MFSystemAdminConfiguration, nspace, keys);
             return;
         }
     }

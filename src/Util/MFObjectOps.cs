@@ -12,7 +12,7 @@ namespace RensaZo.Util
             if (objtypeid >= 0)
             {
                 return vault.ObjectTypeOperations.GetObjectTypeAdmin(objtypeid);
-                }
+            }
             return null;
         }
 
@@ -25,11 +25,11 @@ namespace RensaZo.Util
             sc.TypedValue.SetValueToLookup(lookup);
         }
 
-        public static ObjTypeAdmin CreateObjectType(Vault vault, string alias, string nameSingular, string namePlurral, bool canHaveFiles)
+        public static ObjTypeAdmin CreateObjectType(Vault vault, string alias, string nameSingular, string namePlural, bool canHaveFiles)
         {
             ObjTypeAdmin ota = new ObjTypeAdmin();
             ota.ObjectType.NameSingular = nameSingular;
-            ota.ObjectType.NamePlural = namePlurral;
+            ota.ObjectType.NamePlural = namePlural;
             ota.ObjectType.RealObjectType = true;
             ota.ObjectType.AllowAdding = true;
             ota.ObjectType.CanHaveFiles = canHaveFiles;
@@ -40,9 +40,7 @@ namespace RensaZo.Util
             ota.DefaultAccessControlList = acl.AccessControlList;
             ota.ObjectType.AccessControlList = acl.AccessControlList;
 
-            ota = vault.ObjectTypeOperations.AddObjectTypeAdmin(ota);
-
-            return ota;
+            return vault.ObjectTypeOperations.AddObjectTypeAdmin(ota);
         }
 
         public static void DeleteObjectType(ILogger logger, Vault vault, ObjTypeAdmin ota)
@@ -64,8 +62,7 @@ namespace RensaZo.Util
             oca.Name = name;
             oca.ObjectType = objecttype;
             oca.SemanticAliases.Value = alias;
-            oca = vault.ClassOperations.AddObjectClassAdmin(oca);
-            return oca;
+            return vault.ClassOperations.AddObjectClassAdmin(oca);
         }
 
         public static ObjectClassAdmin GetClassByAlias(Vault vault, string alias)
@@ -94,11 +91,11 @@ namespace RensaZo.Util
             }
             if (!present)
             {
-                var ass = new AssociatedPropertyDef();
+                var apd = new AssociatedPropertyDef();
 
-                ass.PropertyDef = pda.PropertyDef.ID;
-                ass.Required = required;
-                oca.AssociatedPropertyDefs.Add(idx, ass);
+                apd.PropertyDef = pda.PropertyDef.ID;
+                apd.Required = required;
+                oca.AssociatedPropertyDefs.Add(idx, apd);
                 return true;
             }
             return false;
@@ -107,14 +104,14 @@ namespace RensaZo.Util
         public static bool InsertClassProperty(System.Collections.Generic.List<AssociatedPropertyDef> props, int index, PropertyDefAdmin pda, bool required)
         {
             var propsnew = new System.Collections.Generic.List<AssociatedPropertyDef>();
-            AssociatedPropertyDef exising = null;
+            AssociatedPropertyDef existing = null;
             int i;
             for (i = 0; i < props.Count; i++)
             {
                 var ap = props[i];
                 if(ap.PropertyDef==pda.PropertyDef.ID)
                 {
-                    exising = ap;
+                    existing = ap;
                 }
                 else
                 {
@@ -126,23 +123,23 @@ namespace RensaZo.Util
             {
                 props.Add(propsnew[i]);
             }
-            if (exising == null)
+            if (existing == null)
             {
-                var ass = new AssociatedPropertyDef();
-                ass.PropertyDef = pda.PropertyDef.ID;
-                ass.Required = required;
-                props.Add(ass);
+                var apd = new AssociatedPropertyDef();
+                apd.PropertyDef = pda.PropertyDef.ID;
+                apd.Required = required;
+                props.Add(apd);
             }
             else
             {
-                props.Add(exising);
+                props.Add(existing);
             }
             while (i < propsnew.Count)
             {
                 props.Add(propsnew[i]);
                 i++;
             }
-            return exising == null;
+            return existing == null;
         }
 
         public static void RemoveClassProperty(Vault vault, ObjectClassAdmin oca, PropertyDefAdmin pda)

@@ -14,8 +14,8 @@ namespace RensaZo.Util
     {
         public static void CaptureConditionData(Vault vault, SearchConditions query, dynamic result)
         {
-            List<int> c_list = new List<int>();
-            List<int> c_off_list = new List<int>();
+            List<int> ot_list = new List<int>();
+            List<int> ot_off_list = new List<int>();
             List<int> oc_list = new List<int>();
             List<int> oc_off_list = new List<int>();
             List<int> wf_list = new List<int>();
@@ -31,7 +31,7 @@ namespace RensaZo.Util
                     case MFExpressionType.MFExpressionTypeStatusValue:
                         if(con.Expression.DataStatusValueType == MFStatusType.MFStatusTypeObjectTypeID)
                         {
-                            CaptureListData(vault, con, c_list, c_off_list);
+                            CaptureListData(vault, con, ot_list, ot_off_list);
                         }
                         break;
                     case MFExpressionType.MFExpressionTypePropertyValue:
@@ -63,33 +63,33 @@ namespace RensaZo.Util
             }
 
             List<int> inCls = new List<int>();
+            List<int> inWf = new List<int>();
             List<int> inWfindi = new List<int>();
-            List<int> inWftype = new List<int>();
 
-            if (c_off_list.Count > 0)
+            if (ot_off_list.Count > 0)
             {
-                if (c_list.Count > 0)
+                if (ot_list.Count > 0)
                 {
-                    for (int i = 0; i < c_list.Count; i++)
+                    for (int i = 0; i < ot_list.Count; i++)
                     {
-                        if (c_off_list.Contains(c_list[i]) == false)
-                            CaptureClassesData(vault, c_list[i], inCls, inWftype);
+                        if (ot_off_list.Contains(ot_list[i]) == false)
+                            CaptureClassesData(vault, ot_list[i], inCls, inWfindi);
                     }
                 }
                 else
                 {
                     foreach (ObjType type in vault.ObjectTypeOperations.GetObjectTypes())
                     {
-                        if(c_off_list.Contains(type.ID) == false)
-                            CaptureClassesData(vault, type.ID, inCls, inWftype);
+                        if(ot_off_list.Contains(type.ID) == false)
+                            CaptureClassesData(vault, type.ID, inCls, inWfindi);
                     }
                 }
             }
             else
             {
-                for (int i = 0; i < c_list.Count; i++)
+                for (int i = 0; i < ot_list.Count; i++)
                 {
-                    CaptureClassesData(vault, c_list[i], inCls, inWftype);
+                    CaptureClassesData(vault, ot_list[i], inCls, inWfindi);
                 }
             }
 
@@ -127,7 +127,7 @@ namespace RensaZo.Util
                     for (int i = 0; i < wf_list.Count; i++)
                     {
                         if (wf_off_list.Contains(wf_list[i]) == false)
-                            inWfindi.Add(wf_list[i]);
+                            inWf.Add(wf_list[i]);
                     }
                 }
                 else
@@ -135,7 +135,7 @@ namespace RensaZo.Util
                     foreach (ValueListItem wf in vault.WorkflowOperations.GetWorkflowsAsValueListItems(false))
                     {
                         if (wf_off_list.Contains(wf.ID) == false)
-                            inWfindi.Add(wf.ID);
+                            inWf.Add(wf.ID);
                     }
                 }
             }
@@ -143,13 +143,13 @@ namespace RensaZo.Util
             {
                 for (int i = 0; i < wf_list.Count; i++)
                 {
-                    inWfindi.Add(wf_list[i]);
+                    inWf.Add(wf_list[i]);
                 }
             }
 
             result.cls = new JArray(inCls.ToArray());
-            result.wf = new JArray(inWfindi.ToArray());
-            result.wfindi = new JArray(inWftype.ToArray());
+            result.wf = new JArray(inWf.ToArray());
+            result.wfindi = new JArray(inWfindi.ToArray());
            
         }
 
@@ -205,7 +205,7 @@ namespace RensaZo.Util
             sc.ConditionType = MFilesAPI.MFConditionType.MFConditionTypeEqual;
             sc.TypedValue.SetValue(MFilesAPI.MFDataType.MFDatatypeLookup, new MFilesAPI.Lookup()
             {
-                ObjectType = 6,
+                ObjectType = (int)MFBuiltInValueList.MFBuiltInValueListUsers,
 				Item = userID
             });
             query.Add(-1, sc);
@@ -437,7 +437,7 @@ namespace RensaZo.Util
 					}
 					else
 					{
-						string ppname = (string)asktdim[asktdim.Length - 1];
+						string ppname = asktdim[asktdim.Length - 1];
 						if (ppname.StartsWith("{"))
 							pd = vault.PropertyDefOperations.GetPropertyDef(vault.PropertyDefOperations.GetPropertyDefIDByGUID(ppname));
 						else
@@ -454,7 +454,7 @@ namespace RensaZo.Util
 								break;
 								
 							case MFDataType.MFDatatypeBoolean:
-								sc.TypedValue.SetValue(MFDataType.MFDatatypeBoolean, (bool)(stdim[3] == "true" ? true : false));
+								sc.TypedValue.SetValue(MFDataType.MFDatatypeBoolean, stdim[3] == "true");
 								sc.Expression.DataPropertyValuePropertyDef = pd.ID;
 								break;
 							case MFDataType.MFDatatypeInteger:
@@ -477,7 +477,7 @@ namespace RensaZo.Util
 										break;
 									case "YAM":
 										spdate = stdim[3].Split('-');
-										sc.TypedValue.SetValue(MFDataType.MFDatatypeText, (string)(spdate[0] + '-' + (int.Parse(spdate[1]) + 1).ToString()));
+										sc.TypedValue.SetValue(MFDataType.MFDatatypeText, spdate[0] + '-' + (int.Parse(spdate[1]) + 1).ToString());
 										sc.Expression.DataPropertyValuePropertyDef = pd.ID;
 										sc.Expression.DataPropertyValueDataFunction = MFDataFunction.MFDataFunctionMonth;
 										break;
@@ -498,7 +498,7 @@ namespace RensaZo.Util
 			    						break;
 									case "YAM":
 										spdate = stdim[3].Split('-');
-										sc.TypedValue.SetValue(MFDataType.MFDatatypeText, (string)(spdate[0] + '-' + (int.Parse(spdate[1]) + 1).ToString()));
+										sc.TypedValue.SetValue(MFDataType.MFDatatypeText, spdate[0] + '-' + (int.Parse(spdate[1]) + 1).ToString());
 										sc.Expression.DataPropertyValuePropertyDef = pd.ID;
 										sc.Expression.DataPropertyValueDataFunction = MFDataFunction.MFDataFunctionMonth;
 										break;
@@ -516,7 +516,7 @@ namespace RensaZo.Util
 										string[] kspt = ksptm[0].Split('-');
 										string[] kstt = ksptm[1].Split(':');
 										string[] kjt = kstt[2].Split('.');
-										dt = new DateTime(int.Parse(kspt[0]), int.Parse(kspt[1]) + 1, int.Parse(kspt[2]), int.Parse(kstt[0]), int.Parse(kstt[1]), int.Parse(kjt[0]), (int)0);
+										dt = new DateTime(int.Parse(kspt[0]), int.Parse(kspt[1]) + 1, int.Parse(kspt[2]), int.Parse(kstt[0]), int.Parse(kstt[1]), int.Parse(kjt[0]), 0);
 										sc.ConditionType = MFConditionType.MFConditionTypeGreaterThanOrEqual;
 										sc.TypedValue.SetValue(MFDataType.MFDatatypeTimestamp, dt);
 										sc.Expression.DataPropertyValuePropertyDef = pd.ID;
@@ -529,7 +529,7 @@ namespace RensaZo.Util
 										}
 										query.Add(-1, sc);
 
-										dt = new DateTime(int.Parse(kspt[0]), int.Parse(kspt[1]) + 1, int.Parse(kspt[2]), int.Parse(kstt[0]), int.Parse(kstt[1]), int.Parse(kjt[0]), (int)0);
+										dt = new DateTime(int.Parse(kspt[0]), int.Parse(kspt[1]) + 1, int.Parse(kspt[2]), int.Parse(kstt[0]), int.Parse(kstt[1]), int.Parse(kjt[0]), 0);
 										dt = dt.AddSeconds(1);
 										sc = new MFilesAPI.SearchCondition();
 										sc.ConditionType = MFConditionType.MFConditionTypeLessThan;

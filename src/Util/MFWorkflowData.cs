@@ -165,7 +165,7 @@ namespace RensaZo.Util
                         var table = new JArray();
                         t.Add(table);
 
-                        AssignTableValue(table, 0, (object)TypedValueOps.Timestamp2Seonds(tpv.TypedValue.GetValueAsTimestamp()));
+                        AssignTableValue(table, 0, TypedValueOps.Timestamp2Seconds(tpv.TypedValue.GetValueAsTimestamp()));
                         for (int j = 0; j < pd.Count; j++)
                         {
                             PropertyValue pv = vProps.SearchForPropertyEx(pd[j].ID, true);

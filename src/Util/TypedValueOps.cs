@@ -59,11 +59,11 @@ namespace RensaZo.Util
             return new DateTime((int)ts.Year, (int)ts.Month, (int)ts.Day, (int)ts.Hour, (int)ts.Minute, (int)ts.Second, (int)(ts.Fraction / 1e6));
         }
 
-        public static Int64 Timestamp2Seonds(MFilesAPI.Timestamp ts)
+        public static Int64 Timestamp2Seconds(MFilesAPI.Timestamp ts)
         {
-            DateTime orgin = new System.DateTime(1970, 1, 1, 0, 0, 0);
+            DateTime origin = new System.DateTime(1970, 1, 1, 0, 0, 0);
 
-            Int64 sec = (Timestamp2Date(ts)- orgin).Ticks / 10000000;
+            Int64 sec = (Timestamp2Date(ts)- origin).Ticks / TimeSpan.TicksPerSecond;
 
             return sec;
         }

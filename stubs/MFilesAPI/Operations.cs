@@ -382,14 +382,7 @@ namespace MFilesAPI
         public int GetObjectCountInSearch(SearchConditions conditions, MFSearchFlags flags) => Search.Objects(v, conditions).Count();
     }
 
-    public interface IVaultNamedValueStorageOperations
-    {
-        NamedValues GetNamedValues(MFNamedValueType type, string nspace);
-        void SetNamedValues(MFNamedValueType type, string nspace, NamedValues values);
-        void RemoveNamedValues(MFNamedValueType type, string nspace, Strings names);
-    }
-
-    public class VaultNamedValueStorageOperations : IVaultNamedValueStorageOperations
+    public class VaultNamedValueStorageOperations
     {
         private readonly Vault v;
         public VaultNamedValueStorageOperations(Vault vault) { v = vault; }
