@@ -44,11 +44,11 @@ namespace RensaZo.Configuration
 
 			//load default config files and store them to background storage
 
-			Object hashbpmnh = MFNamedValueOps.StoreFileToNamedValueStorage(vault, BPMN_COLLABORATION_CONFIG,NV_NSPACE_RENSAZO);
-			Object hashepcdiagram = MFNamedValueOps.StoreFileToNamedValueStorage(vault, EPCDIAGRAM_CONFIG, NV_NSPACE_RENSAZO);
-			Object hashflowchart = MFNamedValueOps.StoreFileToNamedValueStorage(vault, FLOWCHART_CONFIG, NV_NSPACE_RENSAZO);
-			Object hashportfolio = MFNamedValueOps.StoreFileToNamedValueStorage(vault, PORTFOLIO_CONFIG, NV_NSPACE_RENSAZO);
-			Object hashworkflow = MFNamedValueOps.StoreFileToNamedValueStorage(vault, WORKFLOW_CONFIG, NV_NSPACE_RENSAZO);
+			Object bpmnCollaborationMethod = MFNamedValueOps.StoreFileToNamedValueStorage(vault, BPMN_COLLABORATION_CONFIG,NV_NSPACE_RENSAZO);
+			Object epcDiagramMethod = MFNamedValueOps.StoreFileToNamedValueStorage(vault, EPCDIAGRAM_CONFIG, NV_NSPACE_RENSAZO);
+			Object flowChartMethod = MFNamedValueOps.StoreFileToNamedValueStorage(vault, FLOWCHART_CONFIG, NV_NSPACE_RENSAZO);
+			Object portfolioMethod = MFNamedValueOps.StoreFileToNamedValueStorage(vault, PORTFOLIO_CONFIG, NV_NSPACE_RENSAZO);
+			Object workflowMethod = MFNamedValueOps.StoreFileToNamedValueStorage(vault, WORKFLOW_CONFIG, NV_NSPACE_RENSAZO);
 			MFNamedValueOps.StoreFileToNamedValueStorage(vault, SHAPES_BASIC_CONFIG, NV_NSPACE_RENSAZO);
 
 			Boolean changed = false;
@@ -81,11 +81,11 @@ namespace RensaZo.Configuration
 				}
 			}
 
-			changed |= MergeMethod(hashbpmnh, pmconfig.BPMNCollaboration, ReadMethodMappingFile(BPMN_COLLABORATION_MAPPING));
-			changed |= MergeMethod(hashepcdiagram, pmconfig.EPCDiagram, ReadMethodMappingFile(EPCDIAGRAM_MAPPING));
-			changed |= MergeMethod(hashflowchart, pmconfig.FLOWChart, ReadMethodMappingFile(FLOWCHART_MAPPING));
-			changed |= MergeMethod(hashportfolio, pmconfig.Portfolio, ReadMethodMappingFile(PORTFOLIO_MAPPING));
-			changed |= MergeMethod(hashworkflow, pmconfig.Workflow, ReadMethodMappingFile(WORKFLOW_MAPPING));
+			changed |= MergeMethod(bpmnCollaborationMethod, pmconfig.BPMNCollaboration, ReadMethodMappingFile(BPMN_COLLABORATION_MAPPING));
+			changed |= MergeMethod(epcDiagramMethod, pmconfig.EPCDiagram, ReadMethodMappingFile(EPCDIAGRAM_MAPPING));
+			changed |= MergeMethod(flowChartMethod, pmconfig.FLOWChart, ReadMethodMappingFile(FLOWCHART_MAPPING));
+			changed |= MergeMethod(portfolioMethod, pmconfig.Portfolio, ReadMethodMappingFile(PORTFOLIO_MAPPING));
+			changed |= MergeMethod(workflowMethod, pmconfig.Workflow, ReadMethodMappingFile(WORKFLOW_MAPPING));
 
 			changed |= ViewManager.CheckRootView(vault,pmconfig);
 

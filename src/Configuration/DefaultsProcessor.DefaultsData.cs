@@ -70,22 +70,22 @@ namespace RensaZo.Configuration
 				AssociatedPropertyDef associatedPropertyDef = null;
 				for (int i = 1; i <= src.AssociatedPropertyDefs.Count; i++)
 				{
-					AssociatedPropertyDef associatedPropertyDef2 = src.AssociatedPropertyDefs[i];
-					if (associatedPropertyDef2.PropertyDef == pda.PropertyDef.ID)
+					AssociatedPropertyDef candidate = src.AssociatedPropertyDefs[i];
+					if (candidate.PropertyDef == pda.PropertyDef.ID)
 					{
-						associatedPropertyDef = associatedPropertyDef2;
+						associatedPropertyDef = candidate;
 						src.AssociatedPropertyDefs.Remove(i);
 						break;
 					}
 				}
 				if (associatedPropertyDef == null)
 				{
-					if (associate && pda.PropertyDef.ID > 200)
+					if (associate && pda.PropertyDef.ID > MFPropertyOps.MAX_MFSYSTEMPROPERTY_IDX)
 					{
-						AssociatedPropertyDef associatedPropertyDef3 = new AssociatedPropertyDefClass();
-						associatedPropertyDef3.PropertyDef = pda.PropertyDef.ID;
-						associatedPropertyDef3.Required = required;
-						tgt.Add(associatedPropertyDef3);
+						AssociatedPropertyDef added = new AssociatedPropertyDefClass();
+						added.PropertyDef = pda.PropertyDef.ID;
+						added.Required = required;
+						tgt.Add(added);
 					}
 				}
 				else

@@ -3,9 +3,7 @@ using MFilesAPI;
 using Newtonsoft.Json.Linq;
 using RensaZo.Util;
 using System;
-using System.CodeDom;
 using System.Collections.Generic;
-using static RensaZo.Configuration.DefaultsProcessor;
 
 namespace RensaZo.Configuration
 {
@@ -14,15 +12,15 @@ namespace RensaZo.Configuration
         private static void ProcessDefaultsMetaProp(MFiles.VAF.Configuration.Logging.ILogger logger, Vault vault, DefaultsData defdata, DefaultProp prop, DefaultsPropDef pdef, DefaultsObjectData defobjdata, MetadataPropertySection metasection, MetadataPropertySection metasectionOld, string prefix, string prefixOld, string prefixName, bool enabled)
         {
             PropertyDefAdmin pda = defobjdata != null && defobjdata.OTADefault != null ? MFPropertyOps.GetPropertyDefAdmin(logger, vault, defobjdata.OTADefault.ObjectType.DefaultPropertyDef) : null;
-            PropertyDefAdmin pda2 = defobjdata != null && defobjdata.OTAPredefined != null ? MFPropertyOps.GetPropertyDefAdmin(logger, vault, defobjdata.OTAPredefined.ObjectType.DefaultPropertyDef) : null;
-            PropertyDefAdmin pda3 = defobjdata != null && defobjdata.OTAPredefinedOld != null ? MFPropertyOps.GetPropertyDefAdmin(logger, vault, defobjdata.OTAPredefinedOld.ObjectType.DefaultPropertyDef) : null;
+            PropertyDefAdmin predefinedPda = defobjdata != null && defobjdata.OTAPredefined != null ? MFPropertyOps.GetPropertyDefAdmin(logger, vault, defobjdata.OTAPredefined.ObjectType.DefaultPropertyDef) : null;
+            PropertyDefAdmin predefinedOldPda = defobjdata != null && defobjdata.OTAPredefinedOld != null ? MFPropertyOps.GetPropertyDefAdmin(logger, vault, defobjdata.OTAPredefinedOld.ObjectType.DefaultPropertyDef) : null;
             if (enabled && prop.Enabled)
             {
                 switch (pdef.Type)
                 {
                     case DefaultsPropDef.PropType.Predefined:
-                        PropertyDefAdmin pda4 = pdef.PredefinedID >= 0 ? vault.PropertyDefOperations.GetPropertyDefAdmin(pdef.PredefinedID) : null;
-                        if (pda4 != null)
+                        PropertyDefAdmin builtInPda = pdef.PredefinedID >= 0 ? vault.PropertyDefOperations.GetPropertyDefAdmin(pdef.PredefinedID) : null;
+                        if (builtInPda != null)
                         {
                             List<MetadataProperty> mplist = metasection.Properties.FindAll(x => x.Identifier.ToString() == pdef.PredefinedID.ToString());
                             metasection.Properties.RemoveAll(x => x.Identifier.ToString() == pdef.PredefinedID.ToString());
@@ -34,30 +32,30 @@ namespace RensaZo.Configuration
 
                     case DefaultsPropDef.PropType.Custom:
                         bool altSourceExists = false;
-                        if (pda2 != null)
+                        if (predefinedPda != null)
                         {
                             if (pda != null) RemovePropertyDefByAlias(logger, vault, defdata, metasectionOld, metasection, prefixOld + "." + pdef.Identifier);
-                            if (pda3 != null && !pda3.Equals(pda2))
+                            if (predefinedOldPda != null && !predefinedOldPda.Equals(predefinedPda))
                             {
                                 RemovePropertyDefByAlias(logger, vault, defdata, metasectionOld, metasection, prefixOld + ".Predefined-" + pdef.Identifier);
                                 altSourceExists = true;
                             }
                         }
                         else RemovePropertyDefByAlias(logger, vault, defdata, metasectionOld, metasection, prefixOld + ".Predefined-" + pdef.Identifier);
-                        string localstrid = pda2 != null ? "Predefined-" + pdef.Identifier : pdef.Identifier;
+                        string localstrid = predefinedPda != null ? "Predefined-" + pdef.Identifier : pdef.Identifier;
                         int oldPropID = !altSourceExists ? PMapAliasToGUID.ResolvePropertyDefIDByAlias(vault, defdata.AliasToGUID, prefixOld + "." + localstrid, false, false) : -1;
-                        PropertyDefAdmin pda5 = oldPropID > 0 ? vault.PropertyDefOperations.GetPropertyDefAdmin(oldPropID) : null;
-                        if (pda5 == null) pda5 = CreateMetaDefaultProp(vault, defdata, pdef, pda2 != null ? pda2 : pda, prefix, prefixName, localstrid);
+                        PropertyDefAdmin customPda = oldPropID > 0 ? vault.PropertyDefOperations.GetPropertyDefAdmin(oldPropID) : null;
+                        if (customPda == null) customPda = CreateMetaDefaultProp(vault, defdata, pdef, predefinedPda != null ? predefinedPda : pda, prefix, prefixName, localstrid);
                         else
                         if (prefixOld + "." + localstrid != prefix + "." + localstrid)
                         {
-                            pda5.PropertyDef.Name = prefixName + "-" + localstrid;
-                            pda5.SemanticAliases.Value = prefix + "." + localstrid;
-                            vault.PropertyDefOperations.UpdatePropertyDefAdmin(pda5, null);
+                            customPda.PropertyDef.Name = prefixName + "-" + localstrid;
+                            customPda.SemanticAliases.Value = prefix + "." + localstrid;
+                            vault.PropertyDefOperations.UpdatePropertyDefAdmin(customPda, null);
                             PMapAliasToGUID.RemovePropertyDef(defdata.AliasToGUID, prefixOld + "." + localstrid);
-                            PMapAliasToGUID.AddPropertyDef(defdata.AliasToGUID, prefix + "." + localstrid, pda5.PropertyDef.GUID);
+                            PMapAliasToGUID.AddPropertyDef(defdata.AliasToGUID, prefix + "." + localstrid, customPda.PropertyDef.GUID);
                         }
-                        if (pda5 != null)
+                        if (customPda != null)
                         {
                             List<MetadataProperty> mplist = metasection.Properties.FindAll(x => x.Identifier.ToString() == prefixOld + "." + localstrid);
                             metasection.Properties.RemoveAll(x => x.Identifier.ToString() == prefixOld + "." + localstrid);

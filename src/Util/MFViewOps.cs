@@ -45,14 +45,14 @@ namespace RensaZo.Util
                 switch (current.ID)
                 {
                 case 9:
-                    current.SearchConditions[2].TypedValue.SetValue(MFDataType.MFDatatypeLookup, new Lookup { ObjectType = 6, Item = userID });
+                    current.SearchConditions[2].TypedValue.SetValue(MFDataType.MFDatatypeLookup, new Lookup { ObjectType = (int)MFBuiltInValueList.MFBuiltInValueListUsers, Item = userID });
                     break;
                 case 7:
                 case 14:
-                    current.SearchConditions[3].TypedValue.SetValue(MFDataType.MFDatatypeLookup, new Lookup { ObjectType = 6, Item = userID });
+                    current.SearchConditions[3].TypedValue.SetValue(MFDataType.MFDatatypeLookup, new Lookup { ObjectType = (int)MFBuiltInValueList.MFBuiltInValueListUsers, Item = userID });
                     break;
                 case 5:
-                    current.SearchConditions[1].TypedValue.SetValue(MFDataType.MFDatatypeLookup, new Lookup { ObjectType = 6, Item = userID });
+                    current.SearchConditions[1].TypedValue.SetValue(MFDataType.MFDatatypeLookup, new Lookup { ObjectType = (int)MFBuiltInValueList.MFBuiltInValueListUsers, Item = userID });
                     break;
                 }
 
