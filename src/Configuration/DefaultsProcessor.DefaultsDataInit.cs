@@ -45,8 +45,8 @@ namespace RensaZo.Configuration {
                     MetacardPropGroupsV2 = new JArray();
                     MetacardConfigV2["PropertyGroups"] = MetacardPropGroupsV2;
                 }
-                IEnumerable<JToken> keys = MetacardConfigV2.SelectTokens("$.Rules[?(@.Name == 'RensaZo')]");
-                RensazoMetacardV2 = NewtJson.FindFirstJToken(keys);
+                IEnumerable<JToken> rensazoRules = MetacardConfigV2.SelectTokens("$.Rules[?(@.Name == 'RensaZo')]");
+                RensazoMetacardV2 = NewtJson.FindFirstJToken(rensazoRules);
                 if (RensazoMetacardV2 == null) {
                     RensazoMetacardV2 = MFMetacard.CreateMFMetacardSectionV2("RensaZo", "RensaZo", "", null);
                     RensazoMetacardV2.Behavior.Groups[0].IsHidden = true;
@@ -61,8 +61,8 @@ namespace RensaZo.Configuration {
                     MFMetacard.AppendMFMetacardSectionPrimary(MetacardConfigPrimary, RensazoMetacardPrimary, RensazoMetacardV2.Guid);
                 }
 
-                IEnumerable<JToken> keys2 = RensazoMetacardV2.SelectTokens("$.SubRules[?(@.Name == 'RensaZo.Sections')]");
-                RensazoSecMetacardV2 = NewtJson.FindFirstJToken(keys2);
+                IEnumerable<JToken> sectionRules = RensazoMetacardV2.SelectTokens("$.SubRules[?(@.Name == 'RensaZo.Sections')]");
+                RensazoSecMetacardV2 = NewtJson.FindFirstJToken(sectionRules);
                 if (RensazoSecMetacardV2 == null) {
                     RensazoSecMetacardV2 = MFMetacard.CreateMFMetacardSectionV2("RensaZo.Sections", "RensaZo.Sections", "", new string[] { ObjectTypeManager.PMAP_OBJECTTYPE_ALIAS_NEW });
                     RensazoSecMetacardV2.Behavior.Groups[0].IsHidden = true;

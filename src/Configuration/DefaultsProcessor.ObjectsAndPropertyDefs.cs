@@ -164,7 +164,7 @@ namespace RensaZo.Configuration
         {
             public DefaultsPropDefs(Vault vault, object alias2guid)
             {
-                DefaultsPropDef pddefaultpredefined = new DefaultsPropDef(0, false);
+                DefaultsPropDef pddefaultpredefined = new DefaultsPropDef((int)MFBuiltInPropertyDef.MFBuiltInPropertyDefNameOrTitle, false);
                 this["NameOrTitle"] = pddefaultpredefined;
                 this["0"] = pddefaultpredefined;
                 this["Description"] = new DefaultsPropDef(MFDataType.MFDatatypeMultiLineText, "Description", "Description", false, true);

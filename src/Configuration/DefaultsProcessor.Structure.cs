@@ -14,7 +14,7 @@ namespace RensaZo.Configuration
 
     internal partial class DefaultsProcessor
     {
-        private static void ProcessMetaProp(Vault vault, DefaultsProcessor.DefaultsData defdata, MetadataPropertySection metasection, MetadataPropertySection metasectionOld, DefaultsProcessor.DefaultsMFMetaSections mfmetasections, MetadataProperty prop, bool enabled)
+        private static void ProcessMetaProp(Vault vault, DefaultsData defdata, MetadataPropertySection metasection, MetadataPropertySection metasectionOld, DefaultsMFMetaSections mfmetasections, MetadataProperty prop, bool enabled)
         {
             if (enabled)
             {
@@ -23,14 +23,9 @@ namespace RensaZo.Configuration
                 PropertyDefAdmin prodef = PMapAliasToGUID.ResolvePropertyDefAdminByIdentifier(vault, defdata.AliasToGUID, prop.Identifier, true, false);
                 if (prodef != null)
                 {
-                    DefaultsProcessor.DefaultsPropDef conf = defdata.PropDefs.ContainsKey(prop.Identifier.ToString()) ? defdata.PropDefs[prop.Identifier.ToString()] : null;
+                    DefaultsPropDef conf = defdata.PropDefs.ContainsKey(prop.Identifier.ToString()) ? defdata.PropDefs[prop.Identifier.ToString()] : null;
                     defdata.AssociateClassProperty(vault, prodef, conf != null ? conf.DoCreate : true);
-                    List<int> indexprops = defdata.IndexSectionProps;
-                    int level = defdata.SectionLevel;
-                    List<int> maxdepth = indexprops;
-                    int sectionlevel = level;
-                    localid = maxdepth[sectionlevel];
-                    maxdepth[sectionlevel] = localid + 1;
+                    localid = defdata.IndexSectionProps[defdata.SectionLevel]++;
                     if (prop.Identifier.IsGuid)
                     {
                         if (prodef.SemanticAliases.Value.Length > 0)
@@ -63,15 +58,15 @@ namespace RensaZo.Configuration
             }
         }
         
-        private static void FindOrCreateSymbolMappings(DefaultsProcessor.DefaultsData defdata, string objid, ObjType otLookup)
+        private static void FindOrCreateSymbolMappings(DefaultsData defdata, string objid, ObjType otLookup)
         {
-            DefaultsProcessor.DefaultsObjectMapping objtypemapping;
+            DefaultsObjectMapping objtypemapping;
             if (defdata.ObjectMappings.TryGetValue(objid, out objtypemapping))
             {
-                DefaultsProcessor.FindOrCreateSymbolMappings((MethodConfiguration) defdata.Config.BPMNCollaboration, objtypemapping.BPMNCollaboration, otLookup);
-                DefaultsProcessor.FindOrCreateSymbolMappings(defdata.Config.FLOWChart, objtypemapping.FlowChart, otLookup);
-                DefaultsProcessor.FindOrCreateSymbolMappings(defdata.Config.EPCDiagram, objtypemapping.EPCDiagram, otLookup);
-                DefaultsProcessor.FindOrCreateSymbolMappings(defdata.Config.Portfolio, objtypemapping.Portfolio, otLookup);
+                FindOrCreateSymbolMappings(defdata.Config.BPMNCollaboration, objtypemapping.BPMNCollaboration, otLookup);
+                FindOrCreateSymbolMappings(defdata.Config.FLOWChart, objtypemapping.FlowChart, otLookup);
+                FindOrCreateSymbolMappings(defdata.Config.EPCDiagram, objtypemapping.EPCDiagram, otLookup);
+                FindOrCreateSymbolMappings(defdata.Config.Portfolio, objtypemapping.Portfolio, otLookup);
             }
         }
 
@@ -82,7 +77,7 @@ namespace RensaZo.Configuration
                 Symbol symbol = method.Mappings.Symbols.Find((Symbol x) => x.Name == mappedSymbols[i]);
                 if (symbol != null)
                 {
-                    DefaultsProcessor.FindOrCreateSymbolMapping(symbol, otLookup);
+                    FindOrCreateSymbolMapping(symbol, otLookup);
                 }
             }
         }
@@ -98,15 +93,15 @@ namespace RensaZo.Configuration
             }
         }
 
-        private static void FindAndRemoveSymbolMappings(DefaultsProcessor.DefaultsData defdata, string objid, ObjType otLookup)
+        private static void FindAndRemoveSymbolMappings(DefaultsData defdata, string objid, ObjType otLookup)
         {
-            DefaultsProcessor.DefaultsObjectMapping objtypemapping;
+            DefaultsObjectMapping objtypemapping;
             if (defdata.ObjectMappings.TryGetValue(objid, out objtypemapping))
             {
-                DefaultsProcessor.FindAndRemoveSymbolMappings((MethodConfiguration) defdata.Config.BPMNCollaboration, objtypemapping.BPMNCollaboration, otLookup);
-                DefaultsProcessor.FindAndRemoveSymbolMappings(defdata.Config.FLOWChart, objtypemapping.FlowChart, otLookup);
-                DefaultsProcessor.FindAndRemoveSymbolMappings(defdata.Config.EPCDiagram, objtypemapping.EPCDiagram, otLookup);
-                DefaultsProcessor.FindAndRemoveSymbolMappings(defdata.Config.Portfolio, objtypemapping.Portfolio, otLookup);
+                FindAndRemoveSymbolMappings(defdata.Config.BPMNCollaboration, objtypemapping.BPMNCollaboration, otLookup);
+                FindAndRemoveSymbolMappings(defdata.Config.FLOWChart, objtypemapping.FlowChart, otLookup);
+                FindAndRemoveSymbolMappings(defdata.Config.EPCDiagram, objtypemapping.EPCDiagram, otLookup);
+                FindAndRemoveSymbolMappings(defdata.Config.Portfolio, objtypemapping.Portfolio, otLookup);
             }
         }
 
@@ -117,7 +112,7 @@ namespace RensaZo.Configuration
                 Symbol symbol = method.Mappings.Symbols.Find((Symbol x) => x.Name == mappedSymbols[i]);
                 if (symbol != null)
                 {
-                    DefaultsProcessor.FindAndRemoveSymbolMapping(symbol, otLookup);
+                    FindAndRemoveSymbolMapping(symbol, otLookup);
                 }
             }
         }
@@ -131,7 +126,7 @@ namespace RensaZo.Configuration
             }
         }
 
-        private static ObjTypeAdmin CreateObjectType(Vault vault, DefaultsProcessor.DefaultsData defdata, string alias, string names, string namep)
+        private static ObjTypeAdmin CreateObjectType(Vault vault, DefaultsData defdata, string alias, string names, string namep)
         {
             int objtypeid = PMapAliasToGUID.ResolveObjectTypeIDByAlias(vault, defdata.AliasToGUID, alias, false, false);
             ObjTypeAdmin objtypeadmin;
@@ -147,7 +142,7 @@ namespace RensaZo.Configuration
             return objtypeadmin;
         }
 
-        private static void DeleteObjectType(ILogger logger, Vault vault, DefaultsProcessor.DefaultsData defdata, string alias)
+        private static void DeleteObjectType(ILogger logger, Vault vault, DefaultsData defdata, string alias)
         {
             int objtypeid = PMapAliasToGUID.ResolveObjectTypeIDByAlias(vault, defdata.AliasToGUID, alias, false, true);
             if (objtypeid >= 0)
@@ -156,7 +151,7 @@ namespace RensaZo.Configuration
             }
         }
 
-        private static View CreateView(Vault vault, DefaultsProcessor.DefaultsData defdata, string alias, ObjType objtype)
+        private static View CreateView(Vault vault, DefaultsData defdata, string alias, ObjType objtype)
         {
             View view = MFViewOps.CreateViewForObjectType(vault, defdata.MFViews, defdata.MFViewPMapObjects, "All " + objtype.NamePlural, objtype);
             if (view != null)
@@ -166,7 +161,7 @@ namespace RensaZo.Configuration
             return view;
         }
 
-        private static void DeleteView(Vault vault, DefaultsProcessor.DefaultsData defdata, string alias)
+        private static void DeleteView(Vault vault, DefaultsData defdata, string alias)
         {
             int viewid = PMapAliasToGUID.ResolveViewIDByAlias(vault, defdata.AliasToGUID, alias + ".View", true);
             if (viewid >= 0)
