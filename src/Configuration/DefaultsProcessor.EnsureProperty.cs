@@ -13,25 +13,25 @@ namespace RensaZo.Configuration
         {
             public void EnsureProperty(string secname,string secnameOld,string name, string tooltip)
             {
-                string propert = name;
-                string propertOld = name;
+                string property = name;
+                string propertyOld = name;
                 if (name.IndexOf(secname)>=0)
                 {
                     var names = name.Split('.');
-                    propert = secname + "." + names[names.Length-1];
-                    propertOld = secnameOld + "." + names[names.Length - 1];
+                    property = secname + "." + names[names.Length-1];
+                    propertyOld = secnameOld + "." + names[names.Length - 1];
                 }
-                var section = rulePriBeha.Properties;
+                var properties = rulePriBeha.Properties;
 
 
 
-                var rule = section[propertOld];
+                var rule = properties[propertyOld];
 
 
                 if (rule == null)
                 {
                     rule = new JObject();
-                    section[propertOld] = rule;
+                    properties[propertyOld] = rule;
                 }
 
                 rule["Group"] = this.secname;
@@ -39,23 +39,23 @@ namespace RensaZo.Configuration
                 if (tooltip != null)
                 rule["Tooltip"] = tooltip;
 
-                if (propertOld != propert)//change to new - remove OLD
+                if (propertyOld != property)//change to new - remove OLD
                 {
-                    section.Remove(propertOld);
-                    section[propert] = rule;
+                    properties.Remove(propertyOld);
+                    properties[property] = rule;
                 }
 
                 var behavior = ruleV2?.Behavior;
-                var rulen = NewtJson.FindFirstJToken(behavior.SelectTokens("$.Properties[?(@.Property == '" + propertOld + "')]"));
-                if (rulen == null) { 
-                    rulen = new JObject();
-                    behavior.Properties.Add(rulen);
+                var propertyRule = NewtJson.FindFirstJToken(behavior.SelectTokens("$.Properties[?(@.Property == '" + propertyOld + "')]"));
+                if (propertyRule == null) { 
+                    propertyRule = new JObject();
+                    behavior.Properties.Add(propertyRule);
 
                 }
-                rulen["Property"] = propert;
-                rulen["Group"] = behavior.Groups[0].GroupName;
+                propertyRule["Property"] = property;
+                propertyRule["Group"] = behavior.Groups[0].GroupName;
                 if (tooltip != null)
-               rulen["Tooltip"] = tooltip;
+               propertyRule["Tooltip"] = tooltip;
 
                 props.Add(name);
             }

@@ -14,31 +14,31 @@ namespace RensaZo.Configuration
             /// </summary>
             public void RemoveProperty(string name)
             {
-                var bMFbehave = rulePriBeha; // Pull the behaviours set out
-                dynamic behave = ruleV2 == null ? null : ruleV2.Behavior;
-                if (bMFbehave != null)
+                var primaryBehavior = rulePriBeha; // Pull the behaviours set out
+                dynamic v2Behavior = ruleV2 == null ? null : ruleV2.Behavior;
+                if (primaryBehavior != null)
                 {
-                    bMFbehave["Properties"].Remove(name);
+                    primaryBehavior["Properties"].Remove(name);
                 }
-                if (behave != null)
+                if (v2Behavior != null)
                 {
-                    NewtJson.RemoveJTokens(behave.SelectTokens("$.Properties[?(@.Property == '" + name + "')]"));
+                    NewtJson.RemoveJTokens(v2Behavior.SelectTokens("$.Properties[?(@.Property == '" + name + "')]"));
                 }
             }
             public void RemoveUnusedProperties()
             {
-                var bMFbehave = rulePriBeha; // Pull the behaviours set out
-                dynamic behave = ruleV2 == null ? null : ruleV2.Behavior;
-                IEnumerable<JToken> propnames = behave.SelectTokens("$.Properties[*].Property");
-                List<JToken> p = new List<JToken>();
-                foreach (JToken t in propnames) { p.Add(t); };
-                foreach (JToken desctok in p)
+                var primaryBehavior = rulePriBeha; // Pull the behaviours set out
+                dynamic v2Behavior = ruleV2 == null ? null : ruleV2.Behavior;
+                IEnumerable<JToken> propnames = v2Behavior.SelectTokens("$.Properties[*].Property");
+                List<JToken> propertyTokens = new List<JToken>();
+                foreach (JToken t in propnames) { propertyTokens.Add(t); };
+                foreach (JToken desctok in propertyTokens)
                 {
                     string propname = desctok.ToString();
                     if (!props.Contains(propname))
                     {
                         desctok.Parent.Parent.Remove();
-                        if (bMFbehave["Properties"][propname] != null) { bMFbehave["Properties"].Remove(propname); }
+                        if (primaryBehavior["Properties"][propname] != null) { primaryBehavior["Properties"].Remove(propname); }
                     }
                 }
             }

@@ -2,7 +2,6 @@ using MFiles.VAF.Configuration;
 using MFilesAPI;
 using System;
 
-// Added for v2 metadata card sections JSON file support
 using Newtonsoft.Json.Linq;
 
 
