@@ -82,8 +82,6 @@ namespace RensaZo
 
         #endregion
 
-        #region configuration-derived settings
-        #endregion
 
         
 
