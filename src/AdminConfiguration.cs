@@ -50,7 +50,7 @@ namespace RensaZo
                 "<li style='margin-bottom:5px'>FontAwesome: SIL OFL 1.1 and MIT " + createAnchor("http://fontawesome.io/3.2.1/license/")+ "</li>" +
                 "<li style='margin-bottom:5px'>Google Material Icon Font: Apache 2.0 - " + createAnchor("https://google.github.io/material-design-icons/")+ "</li>" +
                 "<li style='margin-bottom:5px'>jQuery: MIT-License " + createAnchor("https://jquery.org/license/")+ "</li>" +
-                "<li style='margin-bottom:5px'>jQuerUI; Public Domain: "+ createAnchor("https://github.com/jquery/jquery-ui/blob/master/LICENSE.txt+")+ "</li>" +
+                "<li style='margin-bottom:5px'>jQuerUI; Public Domain: "+ createAnchor("https://github.com/jquery/jquery-ui/blob/master/LICENSE.txt")+ "</li>" +
                 "<li style='margin-bottom:5px'>jQuery DialogExtend: MIT - " + createAnchor("https://github.com/ROMB/jquery-dialogextend/blob/master/LICENSE.md")+ "</li>" +
                 "<li style='margin-bottom:5px'>Ace Editor: BSD - " + createAnchor("https://github.com/ajaxorg/ace/blob/master/LICENSE") + "</li>" +
                 "</ul>")

@@ -121,6 +121,7 @@ namespace RensaZo
         private static void CollectClassPropertyData(Vault vault, dynamic store, string alias, string aliasalt) {
             // store the property ID by semantic alias
             var pdefid = vault.PropertyDefOperations.GetPropertyDefIDByAlias(alias);
+            if (pdefid < 0) pdefid = vault.PropertyDefOperations.GetPropertyDefIDByAlias(aliasalt);
             if (pdefid < 0) return;
 
             dynamic pdata = new JObject();

@@ -28,7 +28,7 @@ namespace RensaZo
                 Task<byte[]> task = CreatePdf(data);
                 task.Wait();
                 string base64 = Convert.ToBase64String(task.Result);
-                result = "data:application/pdf;base64," + base64;
+                if (base64.Length > 0) result = "data:application/pdf;base64," + base64;
             }
             catch (Exception ex)
             {

@@ -72,6 +72,7 @@ namespace RensaZo
 		    catch (Exception e)
 		    {
 				Logger.Error(e);
+				settings = "{\"error\":true}";
 			}
 			return settings;
 		}

@@ -62,6 +62,7 @@ namespace RensaZo
             catch (Exception ex)
             {
                 Logger.Error(ex);
+                response.error = true;
             }
 
             //return json

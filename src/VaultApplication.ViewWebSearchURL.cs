@@ -85,6 +85,7 @@ namespace RensaZo
 
             } catch (Exception e) {
                 Logger.Error(e);
+                returnObj.error = true;
             }
             return JsonConvert.SerializeObject(returnObj);
         }

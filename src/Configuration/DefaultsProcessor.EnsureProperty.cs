@@ -46,7 +46,7 @@ namespace RensaZo.Configuration
                 }
 
                 var behavior = ruleV2?.Behavior;
-                var propertyRule = NewtJson.FindFirstJToken(behavior.SelectTokens("$.Properties[?(@.Property == '" + propertyOld + "')]"));
+                var propertyRule = NewtJson.FindFirstJToken(behavior.SelectTokens("$.Properties[?(@.Property == " + JsonConvert.ToString(propertyOld, '\'') + ")]"));
                 if (propertyRule == null) { 
                     propertyRule = new JObject();
                     behavior.Properties.Add(propertyRule);

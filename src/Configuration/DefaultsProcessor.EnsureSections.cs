@@ -23,7 +23,7 @@ namespace RensaZo.Configuration
                 if (rulePri == null)
                 {
                     rulePri = CreateMFMetacardSectionPrimary(vault, defdata, ruleV2.Guid, secname, sectitle, secname);
-                    rulePriBeha = JsonConvert.DeserializeObject<dynamic>(((string)rulePri.behavior).Replace('"', '\''));
+                    rulePriBeha = JsonConvert.DeserializeObject<dynamic>((string)rulePri.behavior);
                     return;
                 }
                 UpdateMFMetacardSectionPrimary(rulePri, rulePriBeha, secname, secname, secnameOld);

@@ -19,10 +19,10 @@ namespace RensaZo.Configuration
                 secnameOld = prefixOld + '.' + titleOld;
                 sectitleOld = titleOld;
 
-                dynamic primaryOld = defdata.PropertyGroupsV2.SelectTokens("$[?(@ == '" + secnameOld + "')]");
+                dynamic primaryOld = defdata.PropertyGroupsV2.SelectTokens("$[?(@ == " + JsonConvert.ToString(secnameOld, '\'') + ")]");
                 RensaZo.Util.NewtJson.RemoveJTokens(primaryOld);
 
-                IEnumerable<JToken> jsonResult = v2.SelectTokens("$.SubRules[?(@.Name == '" + secnameOld + "')]");
+                IEnumerable<JToken> jsonResult = v2.SelectTokens("$.SubRules[?(@.Name == " + JsonConvert.ToString(secnameOld, '\'') + ")]");
                 this.ruleV2 = RensaZo.Util.NewtJson.FindFirstJToken(jsonResult);
                 RensaZo.Util.NewtJson.RemoveJTokens(jsonResult);
 
@@ -32,7 +32,7 @@ namespace RensaZo.Configuration
 
                     primary.rules.Remove(ruleV2.Guid.ToString());
 
-                    this.rulePriBeha = rulePri != null ? JsonConvert.DeserializeObject<object>(((string)rulePri.behavior).Replace("\"", "'")) : null;
+                    this.rulePriBeha = rulePri != null ? JsonConvert.DeserializeObject<object>((string)rulePri.behavior) : null;
                 }
             }
 

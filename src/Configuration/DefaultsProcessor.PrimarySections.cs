@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using MFilesAPI;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace RensaZo.Configuration
@@ -15,8 +16,8 @@ namespace RensaZo.Configuration
                 rulePrimary.name = ruleName;
                 rulePrimary.filter = "{\"ObjectTypeOperator\": \"\",\"ClassOperator\": \"\"}";
 
-                string groups = "{\"" + groupName + "\": {\"Title\": \"" + groupTitle +
-                                 "\",\"IsCollapsible\": true,\"IsCollapsedByDefault\": false,\"HasHeader\": true}}";
+                string groups = "{" + JsonConvert.ToString(groupName) + ": {\"Title\": " + JsonConvert.ToString(groupTitle) +
+                                 ",\"IsCollapsible\": true,\"IsCollapsedByDefault\": false,\"HasHeader\": true}}";
                 string props = "{}";
 
                 rulePrimary.behavior = "{\"Groups\": " + groups + ",\"Properties\": " + props + "}";

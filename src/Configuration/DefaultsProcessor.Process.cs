@@ -232,9 +232,9 @@ namespace RensaZo.Configuration
 
                 defdata.SectionLevelPrefix = sectionlevelprefixsav + "."
                     + sectionacronym;
-                defdata.SectionTitlePrefix = (defdata.SectionLevel == 0
-                    ? metasection.Name : sectiontitleprefixsav) + " - "
-                    + metasection.Name;
+                defdata.SectionTitlePrefix = defdata.SectionLevel == 0
+                    ? metasection.Name : (sectiontitleprefixsav + " - "
+                    + metasection.Name);
                 defdata.PropTitlePrefix = proptitleprefixsav
                     .Length > 0 ? (proptitleprefixsav + "-" + sectionacronym)
                         : sectionacronym;

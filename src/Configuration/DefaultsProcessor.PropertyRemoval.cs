@@ -1,3 +1,4 @@
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using RensaZo.Util;
 using System;
@@ -22,7 +23,7 @@ namespace RensaZo.Configuration
                 }
                 if (v2Behavior != null)
                 {
-                    NewtJson.RemoveJTokens(v2Behavior.SelectTokens("$.Properties[?(@.Property == '" + name + "')]"));
+                    NewtJson.RemoveJTokens(v2Behavior.SelectTokens("$.Properties[?(@.Property == " + JsonConvert.ToString(name, '\'') + ")]"));
                 }
             }
             public void RemoveUnusedProperties()

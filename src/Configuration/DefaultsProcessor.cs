@@ -136,7 +136,7 @@ namespace RensaZo.Configuration
             defdata.SectionLevelPrefix = prefix + "." + metasection.Acronym;
             defdata.SectionTitlePrefix = defdata.SectionLevel == 0 ? metasection.Name : prefixTitle + " - " + metasection.Name;
             defdata.SectionLevelPrefixOld = prefixOld + "." + (metasectionOld != null ? metasectionOld.Acronym : metasection.Acronym);
-            defdata.SectionTitlePrefixOld = defdata.SectionLevel == 0 ? (metasectionOld != null ? metasectionOld.Name : metasection.Name) : prefixTitle + " - " + (metasectionOld != null ? metasectionOld.Name : metasection.Name);
+            defdata.SectionTitlePrefixOld = defdata.SectionLevel == 0 ? (metasectionOld != null ? metasectionOld.Name : metasection.Name) : prefixTitleOld + " - " + (metasectionOld != null ? metasectionOld.Name : metasection.Name);
 
             defdata.EnterLevel(MFRuleSetV2.rulePri, MFRuleSetV2.ruleV2, true);
             defdata.IndexSectionProps[defdata.SectionLevel] = 0;

@@ -307,7 +307,8 @@ namespace RensaZo.Configuration
                 {
                     //If not found, bad cache
                     RemoveObjectClass(entries, alias);
-                    idIndex = -1;
+                    //attempt real lookup
+                    idIndex = lookupVault ? vault.ClassOperations.GetObjectClassIDByAlias(alias) : -1;
                 }
             }
             else

@@ -32,8 +32,8 @@ namespace RensaZo.Util
 
 
             string cGroup = (groupName.Length > 0) ?
-                                        @"{""" + groupName + @""": " +
-                                        @"{""Title"": """ + groupTitle + @""",""IsCollapsible"": " + (collapsible ? @"true" : @"false") +
+                                        "{" + JsonConvert.ToString(groupName) + ": " +
+                                        @"{""Title"": " + JsonConvert.ToString(groupTitle) + @",""IsCollapsible"": " + (collapsible ? @"true" : @"false") +
                                         @",""IsCollapsedByDefault"": " + (collapsed ? @"true" : @"false") +
                                         @",""HasHeader"": " + (header ? @"true" : @"false") +
                                         @",""IsHidden"": " + (hidden ? @"true" : @"false") + @"}}"

@@ -462,7 +462,7 @@ namespace RensaZo.Util
 								sc.Expression.DataPropertyValuePropertyDef = pd.ID;
 								break;
 							case MFDataType.MFDatatypeInteger64:
-								sc.TypedValue.SetValue(MFDataType.MFDatatypeInteger64, int.Parse(stdim[3]));
+								sc.TypedValue.SetValue(MFDataType.MFDatatypeInteger64, long.Parse(stdim[3]));
 								sc.Expression.DataPropertyValuePropertyDef = pd.ID;
 								break;
 							case MFDataType.MFDatatypeFloating:
@@ -600,9 +600,9 @@ namespace RensaZo.Util
 				case MFConditionType.MFConditionTypeDoesNotContain:
 					return "!*=";	// not contain of not `like(!*)`
 				case MFConditionType.MFConditionTypeStartsWith:
+                case MFConditionType.MFConditionTypeStartsWithAtWordBoundary:
 					return "^=";	//start with
                 case MFConditionType.MFConditionTypeDoesNotStartWith:
-                case MFConditionType.MFConditionTypeStartsWithAtWordBoundary:
 					return "!^=";	//doesnt start with
 				case MFConditionType.MFConditionTypeMatchesWildcardPattern:
 					return "**=";	//equal (*matches pattern *)
@@ -628,7 +628,7 @@ namespace RensaZo.Util
 				case MFDataType.MFDatatypeInteger:
 				case MFDataType.MFDatatypeInteger64:
 					if (sc.TypedValue.Value != null)
-						webValue = ((int)sc.TypedValue.Value).ToString("D", formatter);
+						webValue = Convert.ToInt64(sc.TypedValue.Value).ToString("D", formatter);
 					bWrote = true;
 					break;
 				case MFDataType.MFDatatypeFloating:

@@ -575,6 +575,7 @@ namespace RensaZo.Util
 				if(((string)value) == "empty")
 				{
 					nCond.TypedValue.SetValue(MFDataType.MFDatatypeLookup, null);
+					query.Add(1, nCond);
 				}
 				else
 				{

@@ -32,6 +32,7 @@ namespace RensaZo.Tests
             string html = Host.Start().AdminConfigurations.Nodes[0].GetDashboard();
             Assert.Contains("M-Files Process Maps is a document vault application", html);
             Assert.Contains("url(data:image/png;base64,", html);
+            Assert.Contains("href='https://github.com/jquery/jquery-ui/blob/master/LICENSE.txt'", html);
         }
 
         [Fact]
@@ -67,6 +68,26 @@ namespace RensaZo.Tests
             Save(app, Configuration(c => c["ProcessDefaults"]["Enabled"] = false));
             Assert.Equal(-1, TypeByAlias(vault, "RensaZo.Risk"));
             Assert.Equal(-1, vault.PropertyDefOperations.GetPropertyDefIDByAlias("RensaZo.Section.Gen.Description"));
+        }
+
+        [Fact]
+        public void SectionNamesWithQuotesReachTheMetadataCard()
+        {
+            var app = Host.Start();
+            Save(app, Configuration(c => { }));
+            var config = JObject.FromObject(app.Configuration);
+            var section = config["ProcessMetadata"]["Sections"][0];
+            section["Acronym"] = "Gen's";
+            foreach (string name in new[] { "General \"main\"", "Main" })
+            {
+                section["Name"] = name;
+                Save(app, config);
+                var rules = app.PermanentVault.NamedValueStorageOperations.GetNamedValues(MFNamedValueType.MFConfigurationValue, "M-Files.Core.MetadataCard.Configuration.RuleSets");
+                var v2 = JToken.Parse(rules["v2"].ToString()).SelectTokens("$..SubRules[*]").Single(r => (string)r["Name"] == "RensaZo.Section.Gen's");
+                Assert.Equal(name, (string)v2["Behavior"]["Groups"][0]["Title"]);
+                var primary = JToken.Parse(rules["primary"].ToString()).SelectTokens("$..rules.*").Single(r => (string)r["name"] == "RensaZo.Section.Gen's");
+                Assert.Equal(name, (string)JToken.Parse((string)primary["behavior"])["Groups"]["RensaZo.Section.Gen's"]["Title"]);
+            }
         }
 
         [Fact]

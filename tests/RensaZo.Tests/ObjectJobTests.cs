@@ -24,6 +24,11 @@ namespace RensaZo.Tests
             Assert.False((bool)alice["UserRoles"]["vaultFullControl"]);
             Assert.True((bool)alice["UserRoles"]["vaultManageWorkflows"]);
             Assert.Equal(new[] { 1, 3 }, alice["UserGroups"].Values<int>());
+
+            var tabTitle = app.PermanentVault.PropertyDefs.Single(p => p.SemanticAliases.Value.Contains("M-Files.ProcessMaps.Property.TabTitle"));
+            tabTitle.SemanticAliases.Value = "PMAP_PROPERTY_MAPTITLE";
+            var properties = app.Call("RensaZo.UI.ModuleSessionData", "")["PMapClassPropertyData"]["PMAP_CLASS_WORKFLOW"];
+            Assert.Equal(tabTitle.PropertyDef.ID, (int)properties["PMAP_PROPERTY_MAPTITLE"]["pdefID"]);
         }
 
         [Fact]
@@ -49,7 +54,7 @@ namespace RensaZo.Tests
             var many = app.Call("RensaZo.UI.GetObjectRelationsDataOfMultiple", "{ObjVersions:['0/3/1','0/1/3'],Mode:2}")["Relations"];
             Assert.Empty((JObject)many["0/3/1"]);
             Assert.Equal("Process map notes", (string)many["0/1/3"]["0"]["members"][0]["name"]);
-            Assert.Equal("", app.CallVaultExtensionMethod("RensaZo.UI.GetObjectRelationsData", "0|2|-1|3", 3));
+            Assert.True((bool)app.Call("RensaZo.UI.GetObjectRelationsData", "0|2|-1|3", 3)["error"]);
         }
 
         [Fact]

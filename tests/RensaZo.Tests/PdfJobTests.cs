@@ -34,6 +34,7 @@ namespace RensaZo.Tests
             string pdf = Pdf("{PDFPageOrientation:'PORTRAIT',pmpages:[],marginLeft:'10u'}");
             Assert.StartsWith("%PDF-", pdf);
             Assert.Empty(MediaBoxes(pdf));
+            Assert.Equal("", Host.Start().CallVaultExtensionMethod("RensaZo.UI.GeneratePDF", "{pmpages:[{h:50}]}", 1));
         }
     }
 }

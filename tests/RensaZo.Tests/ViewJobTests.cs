@@ -40,6 +40,8 @@ namespace RensaZo.Tests
             Assert.Empty(Names(app.Call("RensaZo.UI.VOP.ViewContentData", "{View:999,Level:0,maxResults:0}")));
             AddView(app, "{ID:20,Name:'By extension',Levels:[{Expression:{DataStatusValueType:11}}]}");
             Assert.Equal(new[] { "Contract A" }, Names(app.Call("RensaZo.UI.VOP.ViewContentData", "{View:20,Level:1,StatusValues:{'0':{Type:11,Value:'svg'}},maxResults:0}")));
+            AddView(app, "{ID:21,Name:'By object type',Levels:[{Expression:{DataStatusValueType:1}}]}");
+            Assert.Empty(Names(app.Call("RensaZo.UI.VOP.ViewContentData", "{View:21,Level:1,StatusValues:{'0':{Type:1,Value:'empty'}},maxResults:0}")));
         }
 
         [Fact]
@@ -88,6 +90,12 @@ namespace RensaZo.Tests
             app.PermanentVault.PropertyDefs.Add(JsonConvert.DeserializeObject<PropertyDefAdmin>("{PropertyDef:{ID:2000,Name:'Weight',DataType:3}}"));
             AddView(app, "{ID:20,Name:'By weight',Levels:[{Expression:{DataPropertyValuePropertyDef:2000}}]}");
             Assert.Contains("p2000=0&", (string)app.Call("RensaZo.UI.VOP.ViewWebSearchURL", "{View:20,Level:1,PropValues:{'0':{PDefID:2000,Value:'0'}},Results:50}")["URL"]);
+
+            app.PermanentVault.PropertyDefs.Add(JsonConvert.DeserializeObject<PropertyDefAdmin>("{PropertyDef:{ID:2001,Name:'Size',DataType:11}}"));
+            url = (string)app.Call("RensaZo.UI.VOP.ViewWebSearchURL", "{View:1,Level:0,Results:50,FilterProps:[{PDefID:0,Operator:13,Value:'Contr'}],GroupingDimensions:[{pdToken:'PDEF:2001:V:5000000000'}]}")["URL"];
+            Assert.Contains("p0^=Contr&", url);
+            Assert.Contains("p2001=5000000000&", url);
+            Assert.True((bool)app.Call("RensaZo.UI.VOP.ViewWebSearchURL", "{Results:50}")["error"]);
         }
 
         [Fact]
@@ -100,6 +108,7 @@ namespace RensaZo.Tests
             Assert.Equal(2, (int)app.Call("RensaZo.UI.SOP.SearchContentData", contains.Replace("%", "0"))["Count"]);
             Assert.Equal(1, (int)app.Call("RensaZo.UI.SOP.SearchContentData", contains.Replace("%", "1"))["Count"]);
             Assert.Equal(new[] { "Contract A" }, app.Call("RensaZo.UI.SOP.SearchContentData", contains.Replace("%", "0"), 3)["Entries"].Select(e => (string)e["Name"]));
+            Assert.True((bool)app.Call("RensaZo.UI.SOP.SearchContentData", "{SearchConditions:[]}")["error"]);
         }
     }
 }
